@@ -1,0 +1,7 @@
+namespace PolstWebApp.Apps
+{
+    public partial class ChangePassword
+    {
+        protected global::System.Web.UI.WebControls.ChangePassword ChangePassword1;
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using Polst.BusinessLogic.WebAPI;
+using WebAPIModel = Polst.BusinessLogic.WebAPI.Model;
+
+namespace PolstWebApp.Apps.EPolst
+{
+    public partial class FailRecord : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+        protected void btnSubmit_Click(object sender, EventArgs e)
+        {
+           
+                EParticipantProvider EProvider = new EParticipantProvider();
+                WebAPIModel.EParticipant EParticipant = EProvider.GetEPParticipant(int.Parse(Request.Params["epid"]));
+
+                if (EParticipant.SubmissionStatus.Id == Polst.Model.EParticipant.EPolstStatus.Uploaded.GetHashCode())
+                {
+                    EParticipantProvider provider = new EParticipantProvider();
+                    List<string> lstErrors = new List<string>();
+                    //SubmissionStatus.Id = 4 is failed
+                    if (EParticipant.Errors != null && EParticipant.Errors.Any())
+                    {
+                        lstErrors.AddRange(EParticipant.Errors.Select(r => r.error));
+
+                    }
+                    int? actualPolstFormId = null;
+
+                    if (EParticipant.RegistryForm != null)
+                    {
+                        actualPolstFormId = EParticipant.RegistryForm.ActualPolstFormId;
+
+                    }
+
+                    lstErrors.Add(txtNote.Text);
+                    provider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionStatus.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
+                    ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRedirect(null);", true);
+                }
+                else
+                {
+                    lblMessage.Visible = true;
+                }
+            
+    }
+
+        protected void btnCancel_Click(object sender, EventArgs e)
+        {
+            ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRebind(null);", true);
+
+        }
+    }
+}

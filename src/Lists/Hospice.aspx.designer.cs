@@ -1,0 +1,11 @@
+namespace PolstWebApp.Apps.Lists
+{
+    public partial class Hospice
+    {
+        protected global::Telerik.Web.UI.RadAjaxManager RadAjaxManager1;
+        protected global::System.Web.UI.WebControls.Panel pnlForm;
+        protected global::System.Web.UI.WebControls.Label lblMessage;
+        protected global::Telerik.Web.UI.RadGrid RadGrid1;
+        protected global::System.Web.UI.WebControls.ObjectDataSource ods1;
+    }
+}
