@@ -27,7 +27,7 @@ namespace PolstWebApp.Apps.EPolst
                 LinkButton linkButton = (LinkButton)sender;
                 EParticipantProvider provider = new EParticipantProvider();
 
-                EParticipant eParticipant = provider.GetEPParticipant(int.Parse(linkButton.CommandArgument));
+                var eParticipant = provider.GetEPParticipant(int.Parse(linkButton.CommandArgument));
                 if (linkButton.ID == "btnlPolst")
                 {
                     AdvancedSearchItem advSearchItem = new AdvancedSearchItem();

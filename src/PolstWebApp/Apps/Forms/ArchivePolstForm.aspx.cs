@@ -4,7 +4,7 @@ using System.Web.UI.WebControls;
 using Polst.BusinessLogic;
 using Polst.BusinessLogic.Pages;
 using Polst.Model;
-using PolstWebApp.WebPages;
+using PolstWebApp.Apps.WebPages;
 
 namespace PolstWebApp.Apps.Forms
 {

@@ -12,7 +12,7 @@ using System.Web.UI.HtmlControls;
 using Polst.BusinessLogic;
 using Polst.BusinessLogic.Pages;
 using Polst.Utils.Extensions;
-using PolstWebApp.WebPages;
+using PolstWebApp.Apps.WebPages;
 
 using Polst.Model;
 namespace PolstWebApp.Apps.Forms

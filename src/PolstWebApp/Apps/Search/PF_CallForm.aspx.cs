@@ -4,13 +4,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
-using Helpers;
 using Polst.BusinessLogic;
 using Polst.BusinessLogic.Pages;
 using Polst.DataService;
 using Polst.Model;
 using Polst.Utils;
-using Polst.BusinessLogic.WebPages;
 using System.Web.UI.HtmlControls;
 
 namespace PolstWebApp.Apps.Search

@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Npgsql;
+using Polst.DataService;
+using Polst.Model;
+
+namespace Polst.BusinessLogic
+{
+    /// <summary>
+    /// Reads POLST forms (polstform table with its lookups, ROI boxes, scanned form and users)
+    /// into POLSTForm objects. The one place where polstform's columns are mapped to the model, for
+    /// ParticipantProvider and PolstFormProvider alike.
+    /// Conventions of the mapping (writers follow them too): lookup ids the form leaves unanswered
+    /// are -1; ScannedForm is never null (ScannedFormId 0 and an empty FileName when the form has
+    /// no scanned form, to be written as NULL); Sender is never null; ArchivedReasonId 0 and
+    /// ArchivedBy Guid.Empty stand for NULL; DateReceived, ArchivedDate and ModifiedDate are
+    /// DateTime.MinValue when NULL; CreatedBy is never null (a user with empty names when the
+    /// creator is unknown), ModifiedBy is null until the form is modified.
+    /// </summary>
+    internal static class PolstFormMapper
+    {
+        /// <summary>
+        /// The query PolstFormFromRow reads (polstform f with its lookups); add a WHERE clause and
+        /// an ORDER BY.
+        /// </summary>
+        internal const string SelectForms =
+            "SELECT f.*, "
+            + "rs.rformstatus AS formstatusname, "
+            + "sr.signaturerelationship AS signerrelation, "
+            + "ht.hcptitle AS hcpfillertitle, "
+            + "ct.cert AS signingphyscert, "
+            + "ar.rfarchivedreason AS archivedreason, "
+            + "sf.scannedformid AS sf_scannedformid, sf.filename AS sf_filename, sf.contenttype AS sf_contenttype, "
+            + "sf.contentlength AS sf_contentlength, sf.scannedformstatusid AS sf_scannedformstatusid, "
+            + "sf.uploadedby AS sf_uploadedby, sf.uploadeddate AS sf_uploadeddate, "
+            + "cu.userid AS cu_userid, cu.username AS cu_username, cu.firstname AS cu_firstname, cu.lastname AS cu_lastname, cu.role AS cu_role, "
+            + "mu.userid AS mu_userid, mu.username AS mu_username, mu.firstname AS mu_firstname, mu.lastname AS mu_lastname, mu.role AS mu_role, "
+            + "au.username AS au_username "
+            + "FROM polstform f "
+            + "JOIN registryformstatus rs ON rs.rformstatusid = f.rformstatusid "
+            + "LEFT JOIN signaturerelationship sr ON sr.signaturerelationshipid = f.signerrelationid "
+            + "LEFT JOIN hcptitle ht ON ht.hcptitleid = f.hcpfillertitleid "
+            + "LEFT JOIN cert ct ON ct.certid = f.signingphyscertid "
+            + "LEFT JOIN rfarchivedreason ar ON ar.rfarchivedreasonid = f.archivedreasonid "
+            + "LEFT JOIN scannedform sf ON sf.scannedformid = f.scannedformid "
+            + "LEFT JOIN users cu ON cu.userid = f.createdby "
+            + "LEFT JOIN users mu ON mu.userid = f.modifiedby "
+            + "LEFT JOIN users au ON au.userid = f.archivedby ";
+
+        /// <summary>
+        /// The participant's forms with their ROI ids, newest signing date first.
+        /// </summary>
+        internal static List<POLSTForm> GetFormsOfParticipant(int participantId)
+        {
+            using (NpgsqlConnection connection = PolstDb.Open())
+            {
+                return LoadForms(connection, null, "WHERE f.participantid = @participantid",
+                    PolstDb.Param("participantid", participantId));
+            }
+        }
+
+        /// <summary>
+        /// The form with its ROI ids; null when there is none.
+        /// </summary>
+        internal static POLSTForm GetForm(int polstFormId)
+        {
+            using (NpgsqlConnection connection = PolstDb.Open())
+            {
+                return LoadForms(connection, null, "WHERE f.polstformid = @polstformid",
+                    PolstDb.Param("polstformid", polstFormId)).FirstOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// The forms that the WHERE clause selects (columns of polstform as f.*), with their ROI
+        /// ids, newest signing date first. transaction may be null.
+        /// </summary>
+        internal static List<POLSTForm> LoadForms(NpgsqlConnection connection, NpgsqlTransaction transaction,
+            string where, params NpgsqlParameter[] parameters)
+        {
+            DataTable table = new DataTable();
+            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, transaction,
+                SelectForms + where + " ORDER BY f.signingphysdate DESC, f.polstformid DESC", parameters))
+            using (NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(command))
+            {
+                adapter.Fill(table);
+            }
+
+            List<POLSTForm> forms = new List<POLSTForm>();
+            foreach (DataRow row in table.Rows)
+            {
+                forms.Add(PolstFormFromRow(row));
+            }
+            LoadROIIds(connection, transaction, forms);
+            return forms;
+        }
+
+        /// <summary>
+        /// A form from a row of SelectForms (ROIIds left empty: LoadForms fills them).
+        /// </summary>
+        internal static POLSTForm PolstFormFromRow(DataRow r)
+        {
+            POLSTForm form = new POLSTForm();
+            form.PolstFormId = PolstDb.Value<int>(r, "polstformid");
+            form.ParticipantId = PolstDb.Value<int>(r, "participantid");
+            form.FormStatus = PolstDb.Value<POLSTForm.Registry_Form_Status>(r, "rformstatusid");
+            form.FormStatusName = Text(r, "formstatusname");
+            form.RegistryFormVersionId = PolstDb.Value<POLSTForm.RegistryFormVersion>(r, "rformversionid");
+            form.ScannedForm = ScannedFormFromRow(r);
+
+            form.CPRId = PolstDb.Value<int>(r, "cprid");
+            form.MedinterventionId = PolstDb.Value<int>(r, "medinterventionid");
+            form.MedInterventionAdditionOrders = Text(r, "medinterventionadditionorders");
+            form.AntibioticId = PolstDb.Value<int>(r, "antibioticid");
+            form.AANId = PolstDb.Value<int>(r, "aanid");
+            form.AANAdditionOrders = Text(r, "aanadditionorders");
+            form.AdditionalInformation = Text(r, "additionalinformation");
+
+            form.FormIsSigned = PolstDb.Value<bool>(r, "formissigned");
+            form.SignerRelationId = PolstDb.Value<int>(r, "signerrelationid");
+            form.SignerRelation = Text(r, "signerrelation");
+            form.SignerRelationDesc = Text(r, "signerrelationdesc");
+
+            form.BackPageMissing = PolstDb.Value<bool>(r, "backpagemissing");
+            form.FilledOutByHCP = PolstDb.Value<bool?>(r, "filledoutbyhcp");
+            form.HCPFillerTitleId = PolstDb.Value<int>(r, "hcpfillertitleid");
+            form.HCPFillerTitle = Text(r, "hcpfillertitle");
+            form.PCPIsSignerId = PolstDb.Value<POLSTForm.PCPIsSigner>(r, "pcpissignerid");
+
+            form.SigningPhysName = Text(r, "signingphysname");
+            form.SigningPhysCertId = PolstDb.Value<int?>(r, "signingphyscertid");
+            form.SigningPhysCert = Text(r, "signingphyscert");
+            form.SigningPhysLicenses = Text(r, "signingphyslicenses");
+            form.SigningPhysLicenseExpireDate = PolstDb.Value<DateTime?>(r, "signingphyslicenseexpiredate");
+            form.SigningPhysDate = PolstDb.Value<DateTime>(r, "signingphysdate");
+            form.SigningPhysVerified = PolstDb.Value<bool>(r, "signingphysverified");
+
+            form.ROOtherNote = Text(r, "rootthernote");
+
+            form.DateReceived = PolstDb.Value<DateTime>(r, "datereceived");
+            form.NoSenderRequired = PolstDb.Value<bool>(r, "nosenderrequired");
+            form.NoSignerInfo = PolstDb.Value<bool>(r, "nosignerinfo");
+            form.Sender = new PolstFormSender
+            {
+                Name = Text(r, "sendername"),
+                Address1 = Text(r, "senderaddress1"),
+                Address2 = Text(r, "senderaddress2"),
+                City = Text(r, "sendercity"),
+                StateID = Text(r, "senderstateid"),
+                Zip = Text(r, "senderzip"),
+                Fax = Text(r, "senderfax"),
+                Phone = Text(r, "senderphone"),
+                Ext = Text(r, "senderext")
+            };
+
+            form.ArchivedReasonId = PolstDb.Value<int>(r, "archivedreasonid");
+            form.ArchivedReason = Text(r, "archivedreason");
+            form.ArchivedReasonNote = Text(r, "archivedreasonnote");
+            form.ValidFormWhenArchived = PolstDb.Value<bool>(r, "validformwhenarchived");
+            form.ArchivedBy = PolstDb.Value<Guid>(r, "archivedby");
+            form.ArchivedByName = Text(r, "au_username");
+            form.ArchivedDate = PolstDb.Value<DateTime>(r, "archiveddate");
+
+            form.CreatedBy = UserFromRow(r, "cu_") ?? new User
+            {
+                UserID = PolstDb.Value<Guid>(r, "createdby"),
+                Username = string.Empty,
+                FirstName = string.Empty,
+                LastName = string.Empty,
+                Role = string.Empty
+            };
+            form.CreatedDate = PolstDb.Value<DateTime>(r, "createddate");
+            form.ModifiedBy = UserFromRow(r, "mu_");
+            form.ModifiedDate = PolstDb.Value<DateTime>(r, "modifieddate");
+            form.ModifiedNote = Text(r, "modifiednote");
+            return form;
+        }
+
+        /// <summary>
+        /// The user whose columns carry the prefix (prefix + userid, username, firstname, lastname,
+        /// role); null when prefix + userid is NULL.
+        /// </summary>
+        internal static User UserFromRow(DataRow r, string prefix)
+        {
+            if (r.IsNull(prefix + "userid"))
+            {
+                return null;
+            }
+            return new User
+            {
+                UserID = PolstDb.Value<Guid>(r, prefix + "userid"),
+                Username = Text(r, prefix + "username"),
+                FirstName = Text(r, prefix + "firstname"),
+                LastName = Text(r, prefix + "lastname"),
+                Role = Text(r, prefix + "role")
+            };
+        }
+
+        /// <summary>
+        /// The scanned form (without content) from the sf_ columns of SelectForms.
+        /// </summary>
+        private static ScannedForm ScannedFormFromRow(DataRow r)
+        {
+            if (r.IsNull("sf_scannedformid"))
+            {
+                return new ScannedForm { ScannedFormId = 0, FileName = string.Empty, ContentType = string.Empty };
+            }
+            return new ScannedForm
+            {
+                ScannedFormId = PolstDb.Value<int>(r, "sf_scannedformid"),
+                FileName = Text(r, "sf_filename"),
+                ContentType = Text(r, "sf_contenttype"),
+                ContentLength = PolstDb.Value<int>(r, "sf_contentlength"),
+                Status = PolstDb.Value<ScannedForm.FormStatus>(r, "sf_scannedformstatusid"),
+                UploadedBy = PolstDb.Value<Guid>(r, "sf_uploadedby"),
+                UploadedDate = PolstDb.Value<DateTime>(r, "sf_uploadeddate")
+            };
+        }
+
+        /// <summary>
+        /// Fills ROIIds of the forms from polstform_roi, in roi id order.
+        /// </summary>
+        private static void LoadROIIds(NpgsqlConnection connection, NpgsqlTransaction transaction, List<POLSTForm> forms)
+        {
+            if (forms.Count == 0)
+            {
+                return;
+            }
+            Dictionary<int, POLSTForm> byId = forms.ToDictionary(f => f.PolstFormId);
+            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, transaction,
+                "SELECT polstformid, roiid FROM polstform_roi WHERE polstformid = ANY(@ids) ORDER BY polstformid, roiid",
+                PolstDb.Param("ids", byId.Keys.ToArray())))
+            using (NpgsqlDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    byId[reader.GetInt32(0)].ROIIds.Add(reader.GetInt32(1));
+                }
+            }
+        }
+
+        private static string Text(DataRow r, string column)
+        {
+            return PolstDb.Value<string>(r, column) ?? string.Empty;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+
+namespace Polst.DataService
+{
+    /// <summary>
+    /// The ePOLST submission statuses (ep_submissionstatus lookup).
+    /// </summary>
+    public class tbl_EP_SubmissionStatus
+    {
+        /// <summary>
+        /// Ids of the ep_submissionstatus rows. ReceivedFromEPolst and Uploaded are the same
+        /// status: possible matches to review.
+        /// </summary>
+        public enum SubmissionStatusType
+        {
+            ReceivedFromEPolst = 1,
+            Uploaded = 1,
+            Pending = 2,
+            Matched = 3,
+            Failure = 4
+        }
+
+        /// <summary>
+        /// The statuses the ePOLST list page can show: Pending ("Success"), ReceivedFromEPolst
+        /// ("Possible Matches") and Failure.
+        /// </summary>
+        public static IEnumerable<int> SubmisstionStatus
+        {
+            get
+            {
+                return new int[]
+                {
+                    (int)SubmissionStatusType.Pending,
+                    (int)SubmissionStatusType.ReceivedFromEPolst,
+                    (int)SubmissionStatusType.Failure
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="PolstWebApp.Global" Language="C#" %>

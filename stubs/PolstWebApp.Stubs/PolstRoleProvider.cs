@@ -1,0 +1,148 @@
+// Stands in for the ASP.NET SQL role provider (SqlRoleProvider over the aspnet_Roles tables) that the original site
+// used: a RoleProvider over users.role in PostgreSQL, one role per user. Roles compare without regard to case, as
+// the code asks for both "User" and "user", "Admin" and "admin": IsUserInRole and RoleExists compare in SQL, and
+// RolePrincipal (User.IsInRole) compares GetRolesForUser's list without case. Only the members that User.IsInRole
+// and the role manager call work; the ones that list or change role members throw NotSupportedException.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.Configuration.Provider;
+using System.Web.Security;
+using Npgsql;
+
+namespace PolstWebApp.Stubs
+{
+    public class PolstRoleProvider : RoleProvider
+    {
+        private string _connectionString;
+        private string _applicationName = "/";
+
+        public override void Initialize(string name, NameValueCollection config)
+        {
+            if (config == null)
+                throw new ArgumentNullException("config");
+            if (string.IsNullOrEmpty(name))
+                name = "PolstRoleProvider";
+            if (string.IsNullOrEmpty(config["description"]))
+            {
+                config.Remove("description");
+                config.Add("description", "Polst users table role provider");
+            }
+            base.Initialize(name, config);
+
+            string connectionStringName = config["connectionStringName"];
+            if (string.IsNullOrEmpty(connectionStringName))
+                connectionStringName = "Polst";
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[connectionStringName];
+            if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
+                throw new ProviderException("Connection string '" + connectionStringName + "' was not found.");
+            _connectionString = settings.ConnectionString;
+
+            if (!string.IsNullOrEmpty(config["applicationName"]))
+                _applicationName = config["applicationName"];
+        }
+
+        public override string ApplicationName
+        {
+            get { return _applicationName; }
+            set { _applicationName = value; }
+        }
+
+        public override bool IsUserInRole(string username, string roleName)
+        {
+            if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(roleName))
+                return false;
+            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
+            using (NpgsqlCommand cmd = new NpgsqlCommand(
+                "SELECT count(*) FROM users WHERE lower(username) = lower(@username) AND lower(role) = lower(@role) AND isactive", conn))
+            {
+                cmd.Parameters.AddWithValue("username", username);
+                cmd.Parameters.AddWithValue("role", roleName);
+                conn.Open();
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
+        }
+
+        /// <summary>
+        /// The user's one role as stored. RolePrincipal (User.IsInRole) keeps these in a case-insensitive dictionary,
+        /// both in .NET and in Mono, so "user" finds "User"; returning case variants as well would make Mono's
+        /// RolePrincipal throw on the duplicate key.
+        /// </summary>
+        public override string[] GetRolesForUser(string username)
+        {
+            if (string.IsNullOrEmpty(username))
+                return new string[0];
+            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
+            using (NpgsqlCommand cmd = new NpgsqlCommand(
+                "SELECT role FROM users WHERE lower(username) = lower(@username) AND isactive", conn))
+            {
+                cmd.Parameters.AddWithValue("username", username);
+                conn.Open();
+                object value = cmd.ExecuteScalar();
+                if (value == null || value == DBNull.Value || ((string)value).Trim().Length == 0)
+                    return new string[0];
+                return new[] { ((string)value).Trim() };
+            }
+        }
+
+        public override bool RoleExists(string roleName)
+        {
+            if (string.IsNullOrEmpty(roleName))
+                return false;
+            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
+            using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT count(*) FROM users WHERE lower(role) = lower(@role)", conn))
+            {
+                cmd.Parameters.AddWithValue("role", roleName);
+                conn.Open();
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
+        }
+
+        public override string[] GetAllRoles()
+        {
+            List<string> roles = new List<string>();
+            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
+            using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT DISTINCT role FROM users ORDER BY role", conn))
+            {
+                conn.Open();
+                using (NpgsqlDataReader reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                        roles.Add(reader.GetString(0));
+                }
+            }
+            return roles.ToArray();
+        }
+
+        public override void CreateRole(string roleName)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override bool DeleteRole(string roleName, bool throwOnPopulatedRole)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void AddUsersToRoles(string[] usernames, string[] roleNames)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void RemoveUsersFromRoles(string[] usernames, string[] roleNames)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override string[] GetUsersInRole(string roleName)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override string[] FindUsersInRole(string roleName, string usernameToMatch)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share one running host and database.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
