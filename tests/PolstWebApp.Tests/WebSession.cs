@@ -42,6 +42,12 @@ namespace PolstWebApp.Tests
             return Send(_client.GetAsync(url).Result);
         }
 
+        /// <summary>GETs a URL and returns the response itself (for a file: its bytes and headers).</summary>
+        public HttpResponseMessage GetResponse(string url)
+        {
+            return _client.GetAsync(url).Result;
+        }
+
         /// <summary>Posts the current page's form back, with the given values over its own.</summary>
         public string Post(IDictionary<string, string> values, string eventTarget = null, string eventArgument = null)
         {

@@ -99,24 +99,18 @@ namespace Polst.BusinessLogic
         }
 
         /// <summary>
-        /// Stores an uploaded file (its first contentLength bytes) and returns it with its new id.
+        /// Stores an uploaded file and returns it with its new id.
         /// </summary>
         public ScannedForm AddScannedForm(string fileName, byte[] data, string contentType, int contentLength, User uploadedBy,
             DateTime uploadedDate, ScannedForm.FormStatus status)
         {
             byte[] content = data ?? new byte[0];
-            if (contentLength >= 0 && content.Length > contentLength)
-            {
-                byte[] exact = new byte[contentLength];
-                Array.Copy(content, exact, contentLength);
-                content = exact;
-            }
 
             ScannedForm form = new ScannedForm
             {
                 FileName = fileName,
                 ContentType = contentType,
-                ContentLength = content.Length,
+                ContentLength = contentLength,
                 Status = status,
                 UploadedBy = uploadedBy == null ? Guid.Empty : uploadedBy.UserID,
                 UploadedDate = uploadedDate

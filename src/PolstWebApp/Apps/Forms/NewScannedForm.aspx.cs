@@ -113,7 +113,7 @@ namespace PolstWebApp.Apps.Forms
 
                             foreach (UploadedFile _File in RadUpload1.UploadedFiles)
                             {
-                                Byte[] fileData = new Byte[_File.ContentLength + 1];
+                                Byte[] fileData = new Byte[_File.ContentLength];
                                 _File.InputStream.Read(fileData, 0, _File.ContentLength);
 
                                 string _FileName = GetShortFileName(_File.FileName);
