@@ -26,7 +26,9 @@ namespace Telerik.Web.UI
         public static void Register(Page page)
         {
             if (page != null)
-                page.ClientScript.RegisterClientScriptBlock(typeof(ClientComponents), "registry", Script, true);
+                // Its own <script> element: ASP.NET joins script blocks registered with tags into one element, where an
+                // error in a page's earlier block would stop this one.
+                page.ClientScript.RegisterClientScriptBlock(typeof(ClientComponents), "registry", "<script type=\"text/javascript\">" + Script + "</script>", false);
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace Telerik.Web.UI
 
     public delegate void RadComboBoxSelectedIndexChangedEventHandler(object sender, RadComboBoxSelectedIndexChangedEventArgs e);
 
+    [ValidationProperty("Text")]
     public class RadComboBox : WebControl, IPostBackDataHandler
     {
         private readonly RadComboBoxItemCollection _items = new RadComboBoxItemCollection();

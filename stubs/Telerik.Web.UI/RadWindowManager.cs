@@ -82,7 +82,7 @@ namespace Telerik.Web.UI
             if (page == null)
                 return;
             ClientComponents.Register(page);
-            page.ClientScript.RegisterClientScriptBlock(typeof(RadWindowManager), "windows", Script, true);
+            page.ClientScript.RegisterClientScriptBlock(typeof(RadWindowManager), "windows", "<script type=\"text/javascript\">" + Script + "</script>", false);
         }
     }
 

@@ -6,6 +6,12 @@ namespace txtBoxLengthValidator
 {
     public class TextBoxLengthValidator : BaseValidator
     {
+        public TextBoxLengthValidator()
+        {
+            // Server-side only: it has no client evaluation function, and Mono's client validation stops at a validator without one.
+            EnableClientScript = false;
+        }
+
         /// <summary>
         /// The longest text allowed; 0 (not set) allows any length.
         /// </summary>

@@ -180,7 +180,8 @@ namespace Polst.BusinessLogic
         }
 
         /// <summary>
-        /// Share of each zip code in each county: columns zip, countyid, percent (cached with the
+        /// Share of each zip code in each county: columns zip, countyid, percent, smallest share first
+        /// (the registrant page selects each in turn, so the largest ends selected; cached with the
         /// lookup lists; the table is the caller's own copy).
         /// </summary>
         public DataTable GetZipCodeCountyList()
@@ -244,7 +245,7 @@ namespace Polst.BusinessLogic
 
         private static DataTable LoadZipCodeCounties()
         {
-            DataTable table = PolstDb.Fill("SELECT zip, countyid, trim_scale(percent) AS percent FROM zipcodecounty ORDER BY zip, percent DESC");
+            DataTable table = PolstDb.Fill("SELECT zip, countyid, trim_scale(percent) AS percent FROM zipcodecounty ORDER BY zip, percent");
             table.TableName = "zipcodecounty";
             return table;
         }

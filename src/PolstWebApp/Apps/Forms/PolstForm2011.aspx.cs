@@ -259,6 +259,7 @@ namespace PolstWebApp.Apps.Forms
                         pnlLnkScannedForm.Visible = true;
                         lnkScannedForm2.Text = objPF.ScannedForm.FileName;
                         lnkScannedForm2.NavigateUrl = "~/apps/ViewDocument.aspx?item=" + objPF.ScannedForm.ScannedFormId.ToString();
+                        ddlScannedForm.Items.Insert(0, new ListItem(objPF.ScannedForm.FileName, objPF.ScannedForm.ScannedFormId.ToString()) { Selected = true });
                     }
                     txtAdditionalInformation.Text = objPF.AdditionalInformation;
 
