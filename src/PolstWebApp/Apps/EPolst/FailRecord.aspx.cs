@@ -21,7 +21,7 @@ namespace PolstWebApp.Apps.EPolst
 
         protected void btnSubmit_Click(object sender, EventArgs e)
         {
-           
+                if (!Page.IsValid) return;
                 EParticipantProvider EProvider = new EParticipantProvider();
                 WebAPIModel.EParticipant EParticipant = EProvider.GetEPParticipant(int.Parse(Request.Params["epid"]));
 
