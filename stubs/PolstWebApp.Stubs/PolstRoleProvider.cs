@@ -1,10 +1,9 @@
 // Stands in for the ASP.NET SQL role provider (SqlRoleProvider over the aspnet_Roles tables) that the original site
 // used: a RoleProvider over users.role in PostgreSQL, one role per user. Roles compare without regard to case, as
-// the code asks for both "User" and "user", "Admin" and "admin": IsUserInRole and RoleExists compare in SQL, and
+// the code asks for both "User" and "user", "Admin" and "admin": IsUserInRole compares in SQL, and
 // RolePrincipal (User.IsInRole) compares GetRolesForUser's list without case. Only the members that User.IsInRole
 // and the role manager call work; the ones that list or change role members throw NotSupportedException.
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Configuration.Provider;
@@ -88,31 +87,12 @@ namespace PolstWebApp.Stubs
 
         public override bool RoleExists(string roleName)
         {
-            if (string.IsNullOrEmpty(roleName))
-                return false;
-            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
-            using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT count(*) FROM users WHERE lower(role) = lower(@role)", conn))
-            {
-                cmd.Parameters.AddWithValue("role", roleName);
-                conn.Open();
-                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
-            }
+            throw new NotSupportedException();
         }
 
         public override string[] GetAllRoles()
         {
-            List<string> roles = new List<string>();
-            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
-            using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT DISTINCT role FROM users ORDER BY role", conn))
-            {
-                conn.Open();
-                using (NpgsqlDataReader reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                        roles.Add(reader.GetString(0));
-                }
-            }
-            return roles.ToArray();
+            throw new NotSupportedException();
         }
 
         public override void CreateRole(string roleName)
