@@ -33,13 +33,7 @@ namespace PolstWebApp.Stubs
             }
             base.Initialize(name, config);
 
-            string connectionStringName = config["connectionStringName"];
-            if (string.IsNullOrEmpty(connectionStringName))
-                connectionStringName = "Polst";
-            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[connectionStringName];
-            if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
-                throw new ProviderException("Connection string '" + connectionStringName + "' was not found.");
-            _connectionString = settings.ConnectionString;
+            _connectionString = ReadConnectionString(config);
 
             if (!string.IsNullOrEmpty(config["applicationName"]))
                 _applicationName = config["applicationName"];
@@ -75,6 +69,20 @@ namespace PolstWebApp.Stubs
         public override int MinRequiredPasswordLength { get { return _minRequiredPasswordLength; } }
         public override int MinRequiredNonAlphanumericCharacters { get { return 0; } }
         public override string PasswordStrengthRegularExpression { get { return ""; } }
+
+        /// <summary>
+        /// The connection string named by the provider's connectionStringName attribute ("Polst" when not given).
+        /// </summary>
+        internal static string ReadConnectionString(NameValueCollection config)
+        {
+            string connectionStringName = config["connectionStringName"];
+            if (string.IsNullOrEmpty(connectionStringName))
+                connectionStringName = "Polst";
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[connectionStringName];
+            if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
+                throw new ProviderException("Connection string '" + connectionStringName + "' was not found.");
+            return settings.ConnectionString;
+        }
 
         public override bool ValidateUser(string username, string password)
         {

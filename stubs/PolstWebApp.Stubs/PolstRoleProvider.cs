@@ -5,8 +5,6 @@
 // and the role manager call work; the ones that list or change role members throw NotSupportedException.
 using System;
 using System.Collections.Specialized;
-using System.Configuration;
-using System.Configuration.Provider;
 using System.Web.Security;
 using Npgsql;
 
@@ -30,13 +28,7 @@ namespace PolstWebApp.Stubs
             }
             base.Initialize(name, config);
 
-            string connectionStringName = config["connectionStringName"];
-            if (string.IsNullOrEmpty(connectionStringName))
-                connectionStringName = "Polst";
-            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[connectionStringName];
-            if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
-                throw new ProviderException("Connection string '" + connectionStringName + "' was not found.");
-            _connectionString = settings.ConnectionString;
+            _connectionString = PolstMembershipProvider.ReadConnectionString(config);
 
             if (!string.IsNullOrEmpty(config["applicationName"]))
                 _applicationName = config["applicationName"];

@@ -32,16 +32,16 @@ namespace Polst.BusinessLogic
             {
                 CallFormID = PolstDb.Value<int>(row, "callformid"),
                 PolstFormID = PolstDb.Value<int?>(row, "polstformid") ?? -1,
-                RegistryID = PolstDb.Value<string>(row, "registryid") ?? string.Empty,
+                RegistryID = PolstDb.Text(row, "registryid"),
                 ParticipantFound = PolstDb.Value<bool>(row, "participantfound"),
                 MedicUnitID = PolstDb.Value<int?>(row, "medicunitid") ?? -1,
                 HospitalID = PolstDb.Value<int?>(row, "hospitalid") ?? -1,
                 CallReasonID = PolstDb.Value<int?>(row, "callreasonid") ?? -1,
                 CallTakenAt = PolstDb.Value<int?>(row, "calltakenat") ?? -1,
                 MRHConsult = PolstDb.Value<int?>(row, "mrhconsult"),
-                RequestingName = PolstDb.Value<string>(row, "requestingname") ?? string.Empty,
-                EDFax = PolstDb.Value<string>(row, "edfax") ?? string.Empty,
-                AdditionalNotes = PolstDb.Value<string>(row, "additionalnotes") ?? string.Empty,
+                RequestingName = PolstDb.Text(row, "requestingname"),
+                EDFax = PolstDb.Text(row, "edfax"),
+                AdditionalNotes = PolstDb.Text(row, "additionalnotes"),
                 SearchStartedAt = PolstDb.Value<DateTime>(row, "searchstartedat"),
                 SearchEndedAt = PolstDb.Value<DateTime?>(row, "searchendedat")
             };

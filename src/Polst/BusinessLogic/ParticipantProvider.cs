@@ -221,19 +221,19 @@ namespace Polst.BusinessLogic
                 MatchingParticipant match = new MatchingParticipant
                 {
                     ParticipantID = PolstDb.Value<int>(row, "participantid"),
-                    RegistryId = Text(row, "registryid"),
-                    LastName = Text(row, "lastname"),
-                    FirstName = Text(row, "firstname"),
-                    MiddleName = Text(row, "middlename"),
+                    RegistryId = PolstDb.Text(row, "registryid"),
+                    LastName = PolstDb.Text(row, "lastname"),
+                    FirstName = PolstDb.Text(row, "firstname"),
+                    MiddleName = PolstDb.Text(row, "middlename"),
                     BirthMonth = PolstDb.Value<int>(row, "birthmonth"),
                     BirthDay = PolstDb.Value<int>(row, "birthday"),
                     BirthYear = PolstDb.Value<int>(row, "birthyear"),
-                    Gender = Text(row, "gendername"),
-                    Address = Text(row, "address"),
-                    City = Text(row, "city"),
-                    StateId = Text(row, "stateid"),
-                    Zip = Text(row, "zip"),
-                    ParticipantStatusName = Text(row, "participantstatusname"),
+                    Gender = PolstDb.Text(row, "gendername"),
+                    Address = PolstDb.Text(row, "address"),
+                    City = PolstDb.Text(row, "city"),
+                    StateId = PolstDb.Text(row, "stateid"),
+                    Zip = PolstDb.Text(row, "zip"),
+                    ParticipantStatusName = PolstDb.Text(row, "participantstatusname"),
                     ValidPolstFormId = PolstDb.Value<int?>(row, "validpolstformid"),
                     PolstFormCount = PolstDb.Value<int>(row, "polstformcount")
                 };
@@ -254,49 +254,49 @@ namespace Polst.BusinessLogic
         {
             Participant p = new Participant();
             p.ParticipantID = PolstDb.Value<int>(r, "participantid");
-            p.RegistryId = Text(r, "registryid");
-            p.LastName = Text(r, "lastname");
-            p.FirstName = Text(r, "firstname");
-            p.MiddleName = Text(r, "middlename");
-            p.AliasName = Text(r, "aliasname");
-            p.SSN = Text(r, "ssn");
-            p.Email = Text(r, "email");
+            p.RegistryId = PolstDb.Text(r, "registryid");
+            p.LastName = PolstDb.Text(r, "lastname");
+            p.FirstName = PolstDb.Text(r, "firstname");
+            p.MiddleName = PolstDb.Text(r, "middlename");
+            p.AliasName = PolstDb.Text(r, "aliasname");
+            p.SSN = PolstDb.Text(r, "ssn");
+            p.Email = PolstDb.Text(r, "email");
             p.BirthMonth = PolstDb.Value<int>(r, "birthmonth");
             p.BirthDay = PolstDb.Value<int>(r, "birthday");
             p.BirthYear = PolstDb.Value<int>(r, "birthyear");
-            p.GenderId = Text(r, "genderid");
-            p.Gender = Text(r, "gendername");
-            p.InCareOf = Text(r, "incareof");
-            p.Address = Text(r, "address");
-            p.ApartmentNumber = Text(r, "apartmentnumber");
-            p.City = Text(r, "city");
-            p.StateId = Text(r, "stateid");
-            p.Zip = Text(r, "zip");
+            p.GenderId = PolstDb.Text(r, "genderid");
+            p.Gender = PolstDb.Text(r, "gendername");
+            p.InCareOf = PolstDb.Text(r, "incareof");
+            p.Address = PolstDb.Text(r, "address");
+            p.ApartmentNumber = PolstDb.Text(r, "apartmentnumber");
+            p.City = PolstDb.Text(r, "city");
+            p.StateId = PolstDb.Text(r, "stateid");
+            p.Zip = PolstDb.Text(r, "zip");
             p.CountyId = PolstDb.Value<int?>(r, "countyid");
-            p.County = Text(r, "countyname");
+            p.County = PolstDb.Text(r, "countyname");
             p.FacilityId = PolstDb.Value<int?>(r, "facilityid");
-            p.FacilityName = Text(r, "facilityname");
+            p.FacilityName = PolstDb.Text(r, "facilityname");
             p.HospiceId = PolstDb.Value<int?>(r, "hospiceid");
-            p.Hospice = Text(r, "hospicename");
+            p.Hospice = PolstDb.Text(r, "hospicename");
 
             if (PolstDb.Value<bool>(r, "hasmailingaddress"))
             {
                 p.MailingAddress = new MailingAddress
                 {
-                    InCareOf = Text(r, "mailingincareof"),
-                    Address = Text(r, "mailingaddress"),
-                    AptNumber = Text(r, "mailingaptnumber"),
-                    City = Text(r, "mailingcity"),
-                    State = Text(r, "mailingstatename"),
-                    StateId = Text(r, "mailingstateid"),
-                    Zip = Text(r, "mailingzip")
+                    InCareOf = PolstDb.Text(r, "mailingincareof"),
+                    Address = PolstDb.Text(r, "mailingaddress"),
+                    AptNumber = PolstDb.Text(r, "mailingaptnumber"),
+                    City = PolstDb.Text(r, "mailingcity"),
+                    State = PolstDb.Text(r, "mailingstatename"),
+                    StateId = PolstDb.Text(r, "mailingstateid"),
+                    Zip = PolstDb.Text(r, "mailingzip")
                 };
             }
 
-            p.Note = Text(r, "note");
+            p.Note = PolstDb.Text(r, "note");
             p.PrintDate = PolstDb.Value<DateTime?>(r, "printdate");
             p.ParticipantStatusId = PolstDb.Value<Participant.ParticipantStatus>(r, "participantstatusid");
-            p.ParticipantStatusName = Text(r, "participantstatusname");
+            p.ParticipantStatusName = PolstDb.Text(r, "participantstatusname");
             p.CreatedBy = PolstFormMapper.UserFromRow(r, "cu_");
             p.CreatedDate = PolstDb.Value<DateTime>(r, "createddate");
             p.ModifiedBy = PolstFormMapper.UserFromRow(r, "mu_");
@@ -375,11 +375,6 @@ namespace Polst.BusinessLogic
         private static string NullIfEmpty(string value)
         {
             return string.IsNullOrEmpty(value) ? null : value;
-        }
-
-        private static string Text(DataRow r, string column)
-        {
-            return PolstDb.Value<string>(r, column) ?? string.Empty;
         }
     }
 }

@@ -106,61 +106,61 @@ namespace Polst.BusinessLogic
             form.PolstFormId = PolstDb.Value<int>(r, "polstformid");
             form.ParticipantId = PolstDb.Value<int>(r, "participantid");
             form.FormStatus = PolstDb.Value<POLSTForm.Registry_Form_Status>(r, "rformstatusid");
-            form.FormStatusName = Text(r, "formstatusname");
+            form.FormStatusName = PolstDb.Text(r, "formstatusname");
             form.RegistryFormVersionId = PolstDb.Value<POLSTForm.RegistryFormVersion>(r, "rformversionid");
             form.ScannedForm = ScannedFormFromRow(r);
 
             form.CPRId = PolstDb.Value<int>(r, "cprid");
             form.MedinterventionId = PolstDb.Value<int>(r, "medinterventionid");
-            form.MedInterventionAdditionOrders = Text(r, "medinterventionadditionorders");
+            form.MedInterventionAdditionOrders = PolstDb.Text(r, "medinterventionadditionorders");
             form.AntibioticId = PolstDb.Value<int>(r, "antibioticid");
             form.AANId = PolstDb.Value<int>(r, "aanid");
-            form.AANAdditionOrders = Text(r, "aanadditionorders");
-            form.AdditionalInformation = Text(r, "additionalinformation");
+            form.AANAdditionOrders = PolstDb.Text(r, "aanadditionorders");
+            form.AdditionalInformation = PolstDb.Text(r, "additionalinformation");
 
             form.FormIsSigned = PolstDb.Value<bool>(r, "formissigned");
             form.SignerRelationId = PolstDb.Value<int>(r, "signerrelationid");
-            form.SignerRelation = Text(r, "signerrelation");
-            form.SignerRelationDesc = Text(r, "signerrelationdesc");
+            form.SignerRelation = PolstDb.Text(r, "signerrelation");
+            form.SignerRelationDesc = PolstDb.Text(r, "signerrelationdesc");
 
             form.BackPageMissing = PolstDb.Value<bool>(r, "backpagemissing");
             form.FilledOutByHCP = PolstDb.Value<bool?>(r, "filledoutbyhcp");
             form.HCPFillerTitleId = PolstDb.Value<int>(r, "hcpfillertitleid");
-            form.HCPFillerTitle = Text(r, "hcpfillertitle");
+            form.HCPFillerTitle = PolstDb.Text(r, "hcpfillertitle");
             form.PCPIsSignerId = PolstDb.Value<POLSTForm.PCPIsSigner>(r, "pcpissignerid");
 
-            form.SigningPhysName = Text(r, "signingphysname");
+            form.SigningPhysName = PolstDb.Text(r, "signingphysname");
             form.SigningPhysCertId = PolstDb.Value<int?>(r, "signingphyscertid");
-            form.SigningPhysCert = Text(r, "signingphyscert");
-            form.SigningPhysLicenses = Text(r, "signingphyslicenses");
+            form.SigningPhysCert = PolstDb.Text(r, "signingphyscert");
+            form.SigningPhysLicenses = PolstDb.Text(r, "signingphyslicenses");
             form.SigningPhysLicenseExpireDate = PolstDb.Value<DateTime?>(r, "signingphyslicenseexpiredate");
             form.SigningPhysDate = PolstDb.Value<DateTime>(r, "signingphysdate");
             form.SigningPhysVerified = PolstDb.Value<bool>(r, "signingphysverified");
 
-            form.ROOtherNote = Text(r, "rootthernote");
+            form.ROOtherNote = PolstDb.Text(r, "rootthernote");
 
             form.DateReceived = PolstDb.Value<DateTime>(r, "datereceived");
             form.NoSenderRequired = PolstDb.Value<bool>(r, "nosenderrequired");
             form.NoSignerInfo = PolstDb.Value<bool>(r, "nosignerinfo");
             form.Sender = new PolstFormSender
             {
-                Name = Text(r, "sendername"),
-                Address1 = Text(r, "senderaddress1"),
-                Address2 = Text(r, "senderaddress2"),
-                City = Text(r, "sendercity"),
-                StateID = Text(r, "senderstateid"),
-                Zip = Text(r, "senderzip"),
-                Fax = Text(r, "senderfax"),
-                Phone = Text(r, "senderphone"),
-                Ext = Text(r, "senderext")
+                Name = PolstDb.Text(r, "sendername"),
+                Address1 = PolstDb.Text(r, "senderaddress1"),
+                Address2 = PolstDb.Text(r, "senderaddress2"),
+                City = PolstDb.Text(r, "sendercity"),
+                StateID = PolstDb.Text(r, "senderstateid"),
+                Zip = PolstDb.Text(r, "senderzip"),
+                Fax = PolstDb.Text(r, "senderfax"),
+                Phone = PolstDb.Text(r, "senderphone"),
+                Ext = PolstDb.Text(r, "senderext")
             };
 
             form.ArchivedReasonId = PolstDb.Value<int>(r, "archivedreasonid");
-            form.ArchivedReason = Text(r, "archivedreason");
-            form.ArchivedReasonNote = Text(r, "archivedreasonnote");
+            form.ArchivedReason = PolstDb.Text(r, "archivedreason");
+            form.ArchivedReasonNote = PolstDb.Text(r, "archivedreasonnote");
             form.ValidFormWhenArchived = PolstDb.Value<bool>(r, "validformwhenarchived");
             form.ArchivedBy = PolstDb.Value<Guid>(r, "archivedby");
-            form.ArchivedByName = Text(r, "au_username");
+            form.ArchivedByName = PolstDb.Text(r, "au_username");
             form.ArchivedDate = PolstDb.Value<DateTime>(r, "archiveddate");
 
             form.CreatedBy = UserFromRow(r, "cu_") ?? new User
@@ -174,7 +174,7 @@ namespace Polst.BusinessLogic
             form.CreatedDate = PolstDb.Value<DateTime>(r, "createddate");
             form.ModifiedBy = UserFromRow(r, "mu_");
             form.ModifiedDate = PolstDb.Value<DateTime>(r, "modifieddate");
-            form.ModifiedNote = Text(r, "modifiednote");
+            form.ModifiedNote = PolstDb.Text(r, "modifiednote");
             return form;
         }
 
@@ -191,10 +191,10 @@ namespace Polst.BusinessLogic
             return new User
             {
                 UserID = PolstDb.Value<Guid>(r, prefix + "userid"),
-                Username = Text(r, prefix + "username"),
-                FirstName = Text(r, prefix + "firstname"),
-                LastName = Text(r, prefix + "lastname"),
-                Role = Text(r, prefix + "role")
+                Username = PolstDb.Text(r, prefix + "username"),
+                FirstName = PolstDb.Text(r, prefix + "firstname"),
+                LastName = PolstDb.Text(r, prefix + "lastname"),
+                Role = PolstDb.Text(r, prefix + "role")
             };
         }
 
@@ -210,8 +210,8 @@ namespace Polst.BusinessLogic
             return new ScannedForm
             {
                 ScannedFormId = PolstDb.Value<int>(r, "sf_scannedformid"),
-                FileName = Text(r, "sf_filename"),
-                ContentType = Text(r, "sf_contenttype"),
+                FileName = PolstDb.Text(r, "sf_filename"),
+                ContentType = PolstDb.Text(r, "sf_contenttype"),
                 ContentLength = PolstDb.Value<int>(r, "sf_contentlength"),
                 Status = PolstDb.Value<ScannedForm.FormStatus>(r, "sf_scannedformstatusid"),
                 UploadedBy = PolstDb.Value<Guid>(r, "sf_uploadedby"),
@@ -239,11 +239,6 @@ namespace Polst.BusinessLogic
                     byId[reader.GetInt32(0)].ROIIds.Add(reader.GetInt32(1));
                 }
             }
-        }
-
-        private static string Text(DataRow r, string column)
-        {
-            return PolstDb.Value<string>(r, column) ?? string.Empty;
         }
     }
 }

@@ -41,8 +41,8 @@ namespace Polst.BusinessLogic
             {
                 UserID = PolstDb.Value<Guid>(row, "userid"),
                 Username = PolstDb.Value<string>(row, "username"),
-                FirstName = PolstDb.Value<string>(row, "firstname") ?? string.Empty,
-                LastName = PolstDb.Value<string>(row, "lastname") ?? string.Empty,
+                FirstName = PolstDb.Text(row, "firstname"),
+                LastName = PolstDb.Text(row, "lastname"),
                 Role = PolstDb.Value<string>(row, "role")
             };
         }

@@ -135,6 +135,14 @@ namespace Polst.DataService
         }
 
         /// <summary>
+        /// A text column of a row; "" when it is NULL.
+        /// </summary>
+        public static string Text(DataRow row, string column)
+        {
+            return Value<string>(row, column) ?? string.Empty;
+        }
+
+        /// <summary>
         /// A column value of the reader's current row, converted as Value(DataRow, string).
         /// </summary>
         public static T Value<T>(IDataRecord record, string column)
