@@ -146,6 +146,13 @@ namespace PolstWebApp.Tests
                 Assert.Contains("openPolstForm(" + _sfid + ");", s.Html);
                 Assert.Equal(1L, TestDb.Scalar("SELECT count(*) FROM scannedformviewlog WHERE scannedformid = @p0 AND callformid = @p1 AND polstformid = @p2",
                     _sfid, _cfid, _rfid));
+                // a reopened call, with an id that can't be taken for the form's
+                _cfid = Convert.ToInt32(TestDb.Scalar("INSERT INTO callform (callformid, searchstartedat) VALUES (@p0, now()) RETURNING callformid", _rfid + 100000));
+                MakeSavedCall("reader");
+                s.Get(EditUrl);
+                s.Post(new Dictionary<string, string> { { "btnForm", "View POLST Form" } });
+                Assert.Equal(1L, TestDb.Scalar("SELECT count(*) FROM scannedformviewlog WHERE scannedformid = @p0 AND callformid = @p1 AND polstformid = @p2",
+                    _sfid, _cfid, _rfid));
             }
         }
     }

@@ -87,6 +87,7 @@ namespace PolstWebApp.Tests
                 s.Get("/Apps/EPolst/MatchingEParticipants.aspx?epid=" + epid);
                 s.Post(new Dictionary<string, string> { { Cp + "btnContinue", "x" } });
                 Assert.Contains("PolstFormView2011.aspx", s.Url.AbsolutePath);
+                Assert.DoesNotContain("Error:", s.Html);
             }
             int pid = (int)TestDb.Scalar("SELECT actualparticipantid FROM ep_participant WHERE eparticipantid = @p0 AND submissionstatusid = 2", epid);
             Assert.NotEqual(existing, pid);

@@ -119,6 +119,7 @@ namespace PolstWebApp.Tests
             int pid = NewParticipant("NoCpr");
             using (var s = StartNewForm(pid, NewScannedForm(1)))
             {
+                Assert.Contains("RequiredFieldValidator1.errormessage = \"Section A: choose a CPR option\"", s.Html);
                 var values = Answers(false);
                 values.Remove(P + "rblCPR");
                 s.Post(values);

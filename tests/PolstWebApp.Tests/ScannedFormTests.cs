@@ -129,6 +129,7 @@ namespace PolstWebApp.Tests
             {
                 s.Get("/Apps/Forms/NewScannedForm.aspx?rid=2");
                 Assert.EndsWith("/noaccess.aspx", s.Url.AbsolutePath);
+                Assert.Contains("You do not have access to that page.", s.Html);
                 s.Get("/Apps/Forms/ScannedForms.aspx");
                 Assert.EndsWith("/SearchRegistrants.aspx", s.Url.AbsolutePath);
             }

@@ -24,6 +24,8 @@ namespace PolstWebApp.Tests
         {
             var handler = new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true };
             _client = new HttpClient(handler) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(120) };
+            // as Chromium, so that pages render their client-side validators as a browser gets them
+            _client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36");
         }
 
         public static WebSession SignIn(string userName, string password)

@@ -50,11 +50,11 @@ namespace Polst.BusinessLogic.Pages
         }
 
         /// <summary>
-        /// The list or search a form view was opened from (for its back link); null when none.
+        /// The list or search a form view was opened from (for its back link); an empty one when none.
         /// </summary>
         public static AdvancedSearchItem LastAdvancedSearch
         {
-            get { return Session == null ? null : Session[LastAdvancedSearchKey] as AdvancedSearchItem; }
+            get { return (Session == null ? null : Session[LastAdvancedSearchKey] as AdvancedSearchItem) ?? new AdvancedSearchItem(); }
             set
             {
                 if (Session != null)

@@ -22,7 +22,7 @@
  </ContentTemplate></asp:UpdatePanel></asp:Panel>
  <asp:Panel ID="pnlLnkScannedForm" runat="server" Visible="false"><asp:HyperLink ID="lnkScannedForm2" runat="server" Target="_blank" /></asp:Panel></td></tr>
 <tr class="<%= _RedClass %>"><th>A. CPR:</th><td><asp:CustomValidator ID="cvCPR" runat="server" OnServerValidate="cvCPR_ServerValidate" ErrorMessage="Section A: choose a CPR option" Text="*" />
- <asp:RadioButtonList ID="rblCPR" runat="server" /><asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="rblCPR" Text="*" /></td></tr>
+ <asp:RadioButtonList ID="rblCPR" runat="server" /><asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="rblCPR" ErrorMessage="Section A: choose a CPR option" Text="*" /></td></tr>
 <tr class="<%= _YellowClass %>"><th>B. Medical Interventions:</th><td><asp:CustomValidator ID="cvMedIntervention" runat="server" OnServerValidate="cvMedIntervention_ServerValidate" ErrorMessage="Attempt Resuscitation can not go with Comfort Measures Only" Text="*" />
  <asp:RadioButtonList ID="rblMedIntervention" runat="server" />
  Additional orders: <asp:TextBox ID="txtMedicalInterventionAO" runat="server" Columns="60" />

@@ -217,7 +217,7 @@ namespace PolstWebApp.Apps.Search
             
             if (_objCF.PolstFormID > 0)
             {
-                btnForm.CommandArgument = _objCF.PolstFormID.ToString();
+                btnForm.CommandArgument = _objCF.CallFormID.ToString();
             }
             else
             {

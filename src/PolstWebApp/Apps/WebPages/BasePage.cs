@@ -42,12 +42,10 @@ namespace PolstWebApp.Apps.WebPages
         protected void RedirectToPolstFormView(Participant participant, int polstFormId)
         {
             POLSTForm form = participant.POLSTForms.FirstOrDefault(f => f.PolstFormId == polstFormId);
-            // rid makes the view page show a back link to the stored search, so only when one is stored.
-            string rid = Polst.BusinessLogic.Pages.SessionVars.LastAdvancedSearch != null ? "&rid=1" : string.Empty;
             if (form != null && form.RegistryFormVersionId == POLSTForm.RegistryFormVersion.Original)
-                Response.Redirect("~/apps/forms/PolstFormView.aspx?rfid=" + polstFormId + "&pid=" + participant.ParticipantID + rid, true);
+                Response.Redirect("~/apps/forms/PolstFormView.aspx?rfid=" + polstFormId + "&pid=" + participant.ParticipantID + "&rid=1", true);
             else
-                Response.Redirect("~/apps/Forms/PolstFormView2011.aspx?rfid=" + polstFormId + "&pid=" + participant.ParticipantID + rid, true);
+                Response.Redirect("~/apps/Forms/PolstFormView2011.aspx?rfid=" + polstFormId + "&pid=" + participant.ParticipantID + "&rid=1", true);
         }
 
         protected bool ParticipantHasPendingForm()
