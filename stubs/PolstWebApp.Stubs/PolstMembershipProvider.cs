@@ -15,69 +15,32 @@ namespace PolstWebApp.Stubs
     public class PolstMembershipProvider : MembershipProvider
     {
         private string _connectionString;
-        private string _applicationName = "/";
-        private int _minRequiredPasswordLength = 6;
-        private int _maxInvalidPasswordAttempts = 5;
-        private int _passwordAttemptWindow = 10;
 
         public override void Initialize(string name, NameValueCollection config)
         {
-            if (config == null)
-                throw new ArgumentNullException("config");
-            if (string.IsNullOrEmpty(name))
-                name = "PolstMembershipProvider";
-            if (string.IsNullOrEmpty(config["description"]))
-            {
-                config.Remove("description");
-                config.Add("description", "Polst users table membership provider");
-            }
             base.Initialize(name, config);
-
             _connectionString = ReadConnectionString(config);
-
-            if (!string.IsNullOrEmpty(config["applicationName"]))
-                _applicationName = config["applicationName"];
-            _minRequiredPasswordLength = ReadInt(config, "minRequiredPasswordLength", _minRequiredPasswordLength);
-            _maxInvalidPasswordAttempts = ReadInt(config, "maxInvalidPasswordAttempts", _maxInvalidPasswordAttempts);
-            _passwordAttemptWindow = ReadInt(config, "passwordAttemptWindow", _passwordAttemptWindow);
         }
 
-        private static int ReadInt(NameValueCollection config, string key, int defaultValue)
-        {
-            string value = config[key];
-            if (string.IsNullOrEmpty(value))
-                return defaultValue;
-            int result;
-            if (!int.TryParse(value, out result) || result < 0)
-                throw new ProviderException("The value of '" + key + "' must be a non-negative integer.");
-            return result;
-        }
-
-        public override string ApplicationName
-        {
-            get { return _applicationName; }
-            set { _applicationName = value; }
-        }
+        public override string ApplicationName { get; set; }
 
         public override bool EnablePasswordReset { get { return false; } }
         public override bool EnablePasswordRetrieval { get { return false; } }
         public override bool RequiresQuestionAndAnswer { get { return false; } }
         public override bool RequiresUniqueEmail { get { return false; } }
         public override MembershipPasswordFormat PasswordFormat { get { return MembershipPasswordFormat.Hashed; } }
-        public override int MaxInvalidPasswordAttempts { get { return _maxInvalidPasswordAttempts; } }
-        public override int PasswordAttemptWindow { get { return _passwordAttemptWindow; } }
-        public override int MinRequiredPasswordLength { get { return _minRequiredPasswordLength; } }
+        public override int MaxInvalidPasswordAttempts { get { return 5; } }
+        public override int PasswordAttemptWindow { get { return 10; } }
+        public override int MinRequiredPasswordLength { get { return 6; } }
         public override int MinRequiredNonAlphanumericCharacters { get { return 0; } }
         public override string PasswordStrengthRegularExpression { get { return ""; } }
 
         /// <summary>
-        /// The connection string named by the provider's connectionStringName attribute ("Polst" when not given).
+        /// The connection string named by the provider's connectionStringName attribute.
         /// </summary>
         internal static string ReadConnectionString(NameValueCollection config)
         {
             string connectionStringName = config["connectionStringName"];
-            if (string.IsNullOrEmpty(connectionStringName))
-                connectionStringName = "Polst";
             ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[connectionStringName];
             if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
                 throw new ProviderException("Connection string '" + connectionStringName + "' was not found.");
@@ -136,15 +99,6 @@ namespace PolstWebApp.Stubs
                 return false;
             if (!ValidateUser(username, oldPassword))
                 return false;
-
-            ValidatePasswordEventArgs args = new ValidatePasswordEventArgs(username, newPassword, false);
-            OnValidatingPassword(args);
-            if (args.Cancel)
-            {
-                if (args.FailureInformation != null)
-                    throw args.FailureInformation;
-                return false;
-            }
 
             string salt = NewSalt();
             using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))

@@ -1,8 +1,8 @@
 // Stands in for the ASP.NET SQL role provider (SqlRoleProvider over the aspnet_Roles tables) that the original site
 // used: a RoleProvider over users.role in PostgreSQL, one role per user. Roles compare without regard to case, as
-// the code asks for both "User" and "user", "Admin" and "admin": IsUserInRole compares in SQL, and
-// RolePrincipal (User.IsInRole) compares GetRolesForUser's list without case. Only the members that User.IsInRole
-// and the role manager call work; the ones that list or change role members throw NotSupportedException.
+// the code asks for both "User" and "user", "Admin" and "admin": RolePrincipal (User.IsInRole) compares
+// GetRolesForUser's list without case. Only the members that User.IsInRole and the role manager call work; the
+// others throw NotSupportedException.
 using System;
 using System.Collections.Specialized;
 using System.Web.Security;
@@ -13,46 +13,18 @@ namespace PolstWebApp.Stubs
     public class PolstRoleProvider : RoleProvider
     {
         private string _connectionString;
-        private string _applicationName = "/";
 
         public override void Initialize(string name, NameValueCollection config)
         {
-            if (config == null)
-                throw new ArgumentNullException("config");
-            if (string.IsNullOrEmpty(name))
-                name = "PolstRoleProvider";
-            if (string.IsNullOrEmpty(config["description"]))
-            {
-                config.Remove("description");
-                config.Add("description", "Polst users table role provider");
-            }
             base.Initialize(name, config);
-
             _connectionString = PolstMembershipProvider.ReadConnectionString(config);
-
-            if (!string.IsNullOrEmpty(config["applicationName"]))
-                _applicationName = config["applicationName"];
         }
 
-        public override string ApplicationName
-        {
-            get { return _applicationName; }
-            set { _applicationName = value; }
-        }
+        public override string ApplicationName { get; set; }
 
         public override bool IsUserInRole(string username, string roleName)
         {
-            if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(roleName))
-                return false;
-            using (NpgsqlConnection conn = new NpgsqlConnection(_connectionString))
-            using (NpgsqlCommand cmd = new NpgsqlCommand(
-                "SELECT count(*) FROM users WHERE lower(username) = lower(@username) AND lower(role) = lower(@role) AND isactive", conn))
-            {
-                cmd.Parameters.AddWithValue("username", username);
-                cmd.Parameters.AddWithValue("role", roleName);
-                conn.Open();
-                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
-            }
+            throw new NotSupportedException();
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Part of the Telerik.Web.UI stand-in: the small client-side registry behind $find for the stand-in controls'
-// client objects (RadAjaxManager, RadWindow). ASP.NET AJAX's own $find still answers for every other id.
+// client objects (RadAjaxManager). ASP.NET AJAX's own $find still answers for every other id.
 using System.Web.UI;
 
 namespace Telerik.Web.UI

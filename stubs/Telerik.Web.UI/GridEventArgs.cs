@@ -18,24 +18,21 @@ namespace Telerik.Web.UI
     /// </summary>
     public class GridCommandEventArgs : CommandEventArgs
     {
-        public GridCommandEventArgs(GridItem item, object commandSource, CommandEventArgs originalArgs)
+        public GridCommandEventArgs(GridItem item, CommandEventArgs originalArgs)
             : base(originalArgs)
         {
             Item = item;
-            CommandSource = commandSource;
         }
 
         public GridItem Item { get; internal set; }
-
-        public object CommandSource { get; private set; }
 
         public bool Canceled { get; set; }
     }
 
     public class GridPageChangedEventArgs : GridCommandEventArgs
     {
-        public GridPageChangedEventArgs(GridItem item, object commandSource, CommandEventArgs originalArgs, int newPageIndex)
-            : base(item, commandSource, originalArgs)
+        public GridPageChangedEventArgs(GridItem item, CommandEventArgs originalArgs, int newPageIndex)
+            : base(item, originalArgs)
         {
             NewPageIndex = newPageIndex;
         }
@@ -45,8 +42,8 @@ namespace Telerik.Web.UI
 
     public class GridSortCommandEventArgs : GridCommandEventArgs
     {
-        public GridSortCommandEventArgs(GridItem item, object commandSource, CommandEventArgs originalArgs, string sortExpression)
-            : base(item, commandSource, originalArgs)
+        public GridSortCommandEventArgs(GridItem item, CommandEventArgs originalArgs, string sortExpression)
+            : base(item, originalArgs)
         {
             SortExpression = sortExpression;
         }
@@ -55,18 +52,9 @@ namespace Telerik.Web.UI
     }
 
     /// <summary>
-    /// Raised after an insert: the insert row and the rows the data source reports (-1 when the page saved it itself).
+    /// Raised after an insert.
     /// </summary>
     public class GridInsertedEventArgs : EventArgs
     {
-        public GridInsertedEventArgs(GridItem item, int affectedRows)
-        {
-            Item = item;
-            AffectedRows = affectedRows;
-        }
-
-        public GridItem Item { get; private set; }
-
-        public int AffectedRows { get; private set; }
     }
 }

@@ -20,7 +20,6 @@ namespace Telerik.Web.UI
         /// </summary>
         public bool Edit
         {
-            get { return (RowState & (DataControlRowState.Edit | DataControlRowState.Insert)) != 0; }
             set { _owner.SetItemEditMode(this, value); }
         }
 

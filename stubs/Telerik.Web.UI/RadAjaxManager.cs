@@ -1,7 +1,6 @@
 // Stand-in for the Telerik.Web.UI RadAjaxManager control (only the members this project calls). Client code calls
 // $find("<%= RadAjaxManager1.ClientID %>").ajaxRequest(arg), which posts the page back to the manager
 // (__doPostBack(UniqueID, arg)); the manager then raises AjaxRequest with that argument. Postbacks are full postbacks.
-// <AjaxSettings> in markup is accepted and ignored: every postback re-renders the whole page.
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -20,17 +19,9 @@ namespace Telerik.Web.UI
         public string Argument { get; private set; }
     }
 
-    [ParseChildren(true)]
-    [PersistChildren(false)]
     public class RadAjaxManager : WebControl, IPostBackEventHandler
     {
         public event AjaxRequestEventHandler AjaxRequest;
-
-        /// <summary>
-        /// Markup's AJAX settings; kept as an uninstantiated template, since full postbacks update every control.
-        /// </summary>
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ITemplate AjaxSettings { get; set; }
 
         protected override void OnPreRender(EventArgs e)
         {
@@ -48,9 +39,7 @@ namespace Telerik.Web.UI
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "text/javascript");
             writer.RenderBeginTag(HtmlTextWriterTag.Script);
             writer.Write("window.__radStandIns[" + ClientComponents.Quote(ClientID) + "]={" +
-                "get_id:function(){return " + ClientComponents.Quote(ClientID) + ";}," +
-                "ajaxRequest:function(arg){__doPostBack(" + ClientComponents.Quote(UniqueID) + ",arg==null?'':String(arg));}," +
-                "ajaxRequestWithTarget:function(target,arg){__doPostBack(target,arg==null?'':String(arg));}};");
+                "ajaxRequest:function(arg){__doPostBack(" + ClientComponents.Quote(UniqueID) + ",arg==null?'':String(arg));}};");
             writer.RenderEndTag();
         }
 

@@ -4,8 +4,6 @@
 // chosen item's text. The text box posts back when it changes (EnableLoadOnDemand or AutoPostBack), the drop-down when
 // AutoPostBack is set. Items, Text and Message are kept in ViewState.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -37,15 +35,6 @@ namespace Telerik.Web.UI
             set { ViewState["Text"] = value; }
         }
 
-        /// <summary>
-        /// The value of the item chosen last (empty when the text was typed).
-        /// </summary>
-        public string SelectedValue
-        {
-            get { return (string)ViewState["SelectedValue"] ?? string.Empty; }
-            private set { ViewState["SelectedValue"] = value; }
-        }
-
         public bool EnableLoadOnDemand
         {
             get
@@ -64,20 +53,6 @@ namespace Telerik.Web.UI
                 return o != null && (bool)o;
             }
             set { ViewState["AutoPostBack"] = value; }
-        }
-
-        /// <summary>
-        /// Accepted from markup; the browser's own list matching stands in for it.
-        /// </summary>
-        public bool MarkFirstMatch { get; set; }
-
-        /// <summary>
-        /// Shown as the text box's placeholder.
-        /// </summary>
-        public string EmptyMessage
-        {
-            get { return (string)ViewState["EmptyMessage"] ?? string.Empty; }
-            set { ViewState["EmptyMessage"] = value; }
         }
 
         private string Message
@@ -123,7 +98,6 @@ namespace Telerik.Web.UI
             if (typed != null && typed != Text)
             {
                 Text = typed;
-                SelectedValue = string.Empty;
                 _requestedText = typed;
                 return true;
             }
@@ -135,9 +109,8 @@ namespace Telerik.Web.UI
             if (_chosenItem != null)
             {
                 Text = _chosenItem.Text;
-                SelectedValue = _chosenItem.Value;
                 Message = string.Empty;
-                OnSelectedIndexChanged(new RadComboBoxSelectedIndexChangedEventArgs(_chosenItem.Text, _chosenItem.Value));
+                OnSelectedIndexChanged(new RadComboBoxSelectedIndexChangedEventArgs(_chosenItem.Value));
             }
             else if (_requestedText != null)
             {
@@ -173,8 +146,6 @@ namespace Telerik.Web.UI
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
             writer.AddAttribute("autocomplete", "off");
-            if (EmptyMessage.Length > 0)
-                writer.AddAttribute("placeholder", EmptyMessage);
             if (!Width.IsEmpty)
                 writer.AddStyleAttribute(HtmlTextWriterStyle.Width, Width.ToString());
             if (!Enabled)
@@ -220,10 +191,6 @@ namespace Telerik.Web.UI
 
     public class RadComboBoxItem
     {
-        public RadComboBoxItem()
-        {
-        }
-
         public RadComboBoxItem(string text, string value)
         {
             Text = text;
@@ -235,43 +202,11 @@ namespace Telerik.Web.UI
         public string Value { get; set; }
     }
 
-    public class RadComboBoxItemCollection : IEnumerable<RadComboBoxItem>
+    public class RadComboBoxItemCollection : StandInCollection<RadComboBoxItem>
     {
-        private readonly List<RadComboBoxItem> _items = new List<RadComboBoxItem>();
-
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public RadComboBoxItem this[int index]
-        {
-            get { return _items[index]; }
-        }
-
-        public void Add(RadComboBoxItem item)
-        {
-            _items.Add(item);
-        }
-
-        public void Clear()
-        {
-            _items.Clear();
-        }
-
         internal RadComboBoxItem FindByValue(string value)
         {
             return _items.Find(i => i.Value == value);
-        }
-
-        public IEnumerator<RadComboBoxItem> GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         internal string[] SaveState()
@@ -314,13 +249,10 @@ namespace Telerik.Web.UI
 
     public class RadComboBoxSelectedIndexChangedEventArgs : EventArgs
     {
-        public RadComboBoxSelectedIndexChangedEventArgs(string text, string value)
+        public RadComboBoxSelectedIndexChangedEventArgs(string value)
         {
-            Text = text;
             Value = value;
         }
-
-        public string Text { get; private set; }
 
         public string Value { get; private set; }
     }

@@ -13,20 +13,18 @@ using System.Web.UI.WebControls;
 
 namespace Telerik.Web.UI
 {
-    public class RadGrid : GridView, IPostBackEventHandler
+    public class RadGrid : GridView
     {
         public const string InitInsertCommandName = "InitInsert";
-        public const string PerformInsertCommandName = "PerformInsert";
         public const string UpdateCommandName = "Update";
         public const string DeleteCommandName = "Delete";
         public const string EditCommandName = "Edit";
         public const string CancelCommandName = "Cancel";
         public const string FilterCommandName = "Filter";
 
-        // GridView's own names: its pager and sort links, and the New and Insert buttons of an asp:CommandField.
+        // GridView's own names: its pager and sort links, and the pages' Insert buttons.
         private const string PageCommandName = "Page";
         private const string SortCommandName = "Sort";
-        private const string NewCommandName = "New";
         private const string InsertCommandName = "Insert";
         private const string InsertItemID = "InsertItem";
 
@@ -55,7 +53,6 @@ namespace Telerik.Web.UI
 
         public int CurrentPageIndex
         {
-            get { return PageIndex; }
             set
             {
                 int index = Math.Max(0, value);
@@ -243,16 +240,13 @@ namespace Telerik.Web.UI
 
         /// <summary>
         /// The row state a column is shown with in the insert row: a template column uses its InsertItemTemplate, else its
-        /// EditItemTemplate; a read-only bound column stays display-only (and is not extracted).
+        /// EditItemTemplate.
         /// </summary>
         private static DataControlRowState InsertStateOf(DataControlField field)
         {
             TemplateField template = field as TemplateField;
             if (template != null)
                 return template.InsertItemTemplate != null ? DataControlRowState.Insert : DataControlRowState.Edit;
-            BoundField bound = field as BoundField;
-            if (bound != null && bound.ReadOnly)
-                return DataControlRowState.Normal;
             return DataControlRowState.Insert;
         }
 
@@ -269,9 +263,7 @@ namespace Telerik.Web.UI
                 DataControlFieldCell cell = c as DataControlFieldCell;
                 if (cell == null)
                     continue;
-                DataControlRowState state = InsertStateOf(cell.ContainingField);
-                if (state != DataControlRowState.Normal)
-                    cell.ContainingField.ExtractValuesFromCell(values, cell, state, true);
+                cell.ContainingField.ExtractValuesFromCell(values, cell, InsertStateOf(cell.ContainingField), true);
             }
             return values;
         }
@@ -315,7 +307,7 @@ namespace Telerik.Web.UI
             GridItem item = FindItem(commandSource as Control) ?? source as GridItem;
             IButtonControl button = commandSource as IButtonControl;
             bool causesValidation = button != null && button.CausesValidation;
-            ProcessCommand(command.CommandName, command.CommandArgument, item, commandSource, causesValidation);
+            ProcessCommand(command.CommandName, command.CommandArgument, item, causesValidation);
             return true;
         }
 
@@ -330,13 +322,8 @@ namespace Telerik.Web.UI
             return null;
         }
 
-        void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
-        {
-            RaisePostBackEvent(eventArgument);
-        }
-
         /// <summary>
-        /// GridView's own links post back to the grid as "Command$argument" (paging, sorting, CommandField buttons).
+        /// GridView's own links post back to the grid as "Command$argument" (paging, sorting).
         /// Other arguments aimed at the grid are left to the page, which reads them from the form itself.
         /// </summary>
         protected override void RaisePostBackEvent(string eventArgument)
@@ -356,24 +343,18 @@ namespace Telerik.Web.UI
                 item = (BottomPagerRow ?? TopPagerRow) as GridItem;
             else if (name == SortCommandName)
                 item = HeaderRow as GridItem;
-            else
-            {
-                int index;
-                if (int.TryParse(argument, out index) && index >= 0 && index < Rows.Count)
-                    item = Rows[index] as GridItem;
-            }
-            ProcessCommand(name, argument, item, this, false);
+            ProcessCommand(name, argument, item, false);
         }
 
-        private void ProcessCommand(string name, object argument, GridItem item, object commandSource, bool causesValidation)
+        private void ProcessCommand(string name, object argument, GridItem item, bool causesValidation)
         {
             GridCommandEventArgs args;
             if (name == PageCommandName)
-                args = new GridPageChangedEventArgs(item, commandSource, new CommandEventArgs(name, argument), NewPageIndexOf(argument as string));
+                args = new GridPageChangedEventArgs(item, new CommandEventArgs(name, argument), NewPageIndexOf(argument as string));
             else if (name == SortCommandName)
-                args = new GridSortCommandEventArgs(item, commandSource, new CommandEventArgs(name, argument), argument as string ?? string.Empty);
+                args = new GridSortCommandEventArgs(item, new CommandEventArgs(name, argument), argument as string ?? string.Empty);
             else
-                args = new GridCommandEventArgs(item, commandSource, new CommandEventArgs(name, argument));
+                args = new GridCommandEventArgs(item, new CommandEventArgs(name, argument));
 
             OnItemCommand(args);
             if (!args.Canceled)
@@ -397,13 +378,11 @@ namespace Telerik.Web.UI
                         }
                         break;
                     case InitInsertCommandName:
-                    case NewCommandName:
                         IsItemInserted = true;
                         break;
                     case UpdateCommandName:
                         PerformUpdate(args, causesValidation);
                         break;
-                    case PerformInsertCommandName:
                     case InsertCommandName:
                         PerformInsert(args, causesValidation);
                         break;
@@ -473,19 +452,17 @@ namespace Telerik.Web.UI
             if (args.Canceled)
                 return;
 
-            int affectedRows = -1;
             DataSourceView view = IsBoundUsingDataSourceID ? GetData() : null;
             if (view != null && view.CanInsert && IsItemInserted)
             {
-                view.Insert(ExtractInsertValues(insertItem), delegate(int affected, Exception ex)
+                view.Insert(ExtractInsertValues(insertItem), delegate
                 {
-                    affectedRows = affected;
                     return false; // an exception is not handled here and reaches the page
                 });
             }
             IsItemInserted = false;
             MarkChanged();
-            OnItemInserted(new GridInsertedEventArgs(insertItem, affectedRows));
+            OnItemInserted(new GridInsertedEventArgs());
         }
 
         private void PerformDelete(GridCommandEventArgs args)
@@ -493,35 +470,13 @@ namespace Telerik.Web.UI
             OnDeleteCommand(args);
             if (args.Canceled)
                 return;
-            GridItem item = args.Item;
-            DataSourceView view = IsBoundUsingDataSourceID ? GetData() : null;
-            if (view != null && view.CanDelete && item != null && item.RowType == DataControlRowType.DataRow && item.RowIndex >= 0)
-                DeleteRow(item.RowIndex);
             MarkChanged();
         }
 
         private int NewPageIndexOf(string argument)
         {
-            int index;
-            switch (argument)
-            {
-                case "First":
-                    index = 0;
-                    break;
-                case "Last":
-                    index = PageCount - 1;
-                    break;
-                case "Next":
-                    index = PageIndex + 1;
-                    break;
-                case "Prev":
-                    index = PageIndex - 1;
-                    break;
-                default:
-                    int number;
-                    index = int.TryParse(argument, out number) ? number - 1 : PageIndex;
-                    break;
-            }
+            int number;
+            int index = int.TryParse(argument, out number) ? number - 1 : PageIndex;
             if (index > PageCount - 1)
                 index = PageCount - 1;
             return Math.Max(0, index);
@@ -634,7 +589,6 @@ namespace Telerik.Web.UI
 
         public int CurrentPageIndex
         {
-            get { return _owner.CurrentPageIndex; }
             set { _owner.CurrentPageIndex = value; }
         }
 
@@ -645,7 +599,6 @@ namespace Telerik.Web.UI
 
         public bool IsItemInserted
         {
-            get { return _owner.IsItemInserted; }
             set { _owner.IsItemInserted = value; }
         }
     }
@@ -660,11 +613,6 @@ namespace Telerik.Web.UI
         internal GridSortExpressionCollection(RadGrid owner)
         {
             _owner = owner;
-        }
-
-        public int Count
-        {
-            get { return _owner.IsSorted ? 1 : 0; }
         }
 
         public void Clear()
@@ -705,11 +653,6 @@ namespace Telerik.Web.UI
             public override PropertyDescriptor Find(string name, bool ignoreCase)
             {
                 return new NullProperty(name);
-            }
-
-            public override PropertyDescriptor this[string name]
-            {
-                get { return new NullProperty(name); }
             }
         }
 

@@ -21,16 +21,6 @@ namespace Telerik.Web.UI
             set { ViewState["Mask"] = value; }
         }
 
-        /// <summary>
-        /// Accepted from markup; the box shows no prompt characters.
-        /// </summary>
-        public string PromptChar { get; set; }
-
-        /// <summary>
-        /// Accepted from markup; the box shows TextWithLiterals.
-        /// </summary>
-        public string DisplayMask { get; set; }
-
         public override string Text
         {
             get { return _rendering ? TextWithLiterals : RemoveLiterals(base.Text); }
@@ -66,27 +56,12 @@ namespace Telerik.Web.UI
             }
         }
 
-        private bool IsPlaceholder(string mask, int index)
-        {
-            char c = mask[index];
-            return c == '#' || c == 'L' || c == 'l' || c == 'a' || c == 'A' || c == '&';
-        }
-
         /// <summary>
-        /// The mask's literal characters ('\' makes the next character a literal).
+        /// The mask's literal characters (every character but '#').
         /// </summary>
         private string Literals()
         {
-            string mask = Mask;
-            StringBuilder literals = new StringBuilder();
-            for (int i = 0; i < mask.Length; i++)
-            {
-                if (mask[i] == '\\' && i + 1 < mask.Length)
-                    literals.Append(mask[++i]);
-                else if (!IsPlaceholder(mask, i))
-                    literals.Append(mask[i]);
-            }
-            return literals.ToString();
+            return Mask.Replace("#", string.Empty);
         }
 
         private string RemoveLiterals(string text)
@@ -110,14 +85,7 @@ namespace Telerik.Web.UI
                 return text ?? string.Empty;
 
             string raw = RemoveLiterals(text);
-            int positions = 0;
-            for (int i = 0; i < mask.Length; i++)
-            {
-                if (mask[i] == '\\')
-                    i++;
-                else if (IsPlaceholder(mask, i))
-                    positions++;
-            }
+            int positions = mask.Length - Literals().Length;
             // Text written with the literals but not filling the mask exactly (e.g. "1/2/2010") stays as written.
             if (raw.Length != positions && raw.Length != text.Length)
                 return text;
@@ -126,9 +94,7 @@ namespace Telerik.Web.UI
             int next = 0;
             for (int i = 0; i < mask.Length && next < raw.Length; i++)
             {
-                if (mask[i] == '\\' && i + 1 < mask.Length)
-                    result.Append(mask[++i]);
-                else if (IsPlaceholder(mask, i))
+                if (mask[i] == '#')
                     result.Append(raw[next++]);
                 else
                     result.Append(mask[i]);

@@ -1,8 +1,6 @@
 // Stand-in for the Telerik.Web.UI RadMenu control (only the members this project calls): a nested list of links whose
 // sub-lists open on hover, keeping its items across postbacks in ViewState.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -15,8 +13,6 @@ namespace Telerik.Web.UI
         Horizontal = 1
     }
 
-    [ParseChildren(true)]
-    [PersistChildren(false)]
     public class RadMenu : WebControl
     {
         private const string Styles =
@@ -99,10 +95,6 @@ namespace Telerik.Web.UI
         private readonly RadMenuItemCollection _items = new RadMenuItemCollection();
         private readonly MenuItemGroupSettings _groupSettings = new MenuItemGroupSettings();
 
-        public RadMenuItem()
-        {
-        }
-
         public RadMenuItem(string text)
         {
             Text = text;
@@ -141,15 +133,14 @@ namespace Telerik.Web.UI
 
         internal object[] SaveState()
         {
-            return new object[] { Text, NavigateUrl, SkinID, (int)_groupSettings.Flow, _items.SaveState() };
+            return new object[] { Text, NavigateUrl, (int)_groupSettings.Flow, _items.SaveState() };
         }
 
         internal static RadMenuItem FromState(object[] state)
         {
             RadMenuItem item = new RadMenuItem((string)state[0], (string)state[1]);
-            item.SkinID = (string)state[2];
-            item.GroupSettings.Flow = (ItemFlow)(int)state[3];
-            item.Items.LoadState((object[])state[4]);
+            item.GroupSettings.Flow = (ItemFlow)(int)state[2];
+            item.Items.LoadState((object[])state[3]);
             return item;
         }
     }
@@ -159,40 +150,8 @@ namespace Telerik.Web.UI
         public ItemFlow Flow { get; set; }
     }
 
-    public class RadMenuItemCollection : IEnumerable<RadMenuItem>
+    public class RadMenuItemCollection : StandInCollection<RadMenuItem>
     {
-        private readonly List<RadMenuItem> _items = new List<RadMenuItem>();
-
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public RadMenuItem this[int index]
-        {
-            get { return _items[index]; }
-        }
-
-        public void Add(RadMenuItem item)
-        {
-            _items.Add(item);
-        }
-
-        public void Clear()
-        {
-            _items.Clear();
-        }
-
-        public IEnumerator<RadMenuItem> GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-
         internal object[] SaveState()
         {
             object[] state = new object[_items.Count];

@@ -1,9 +1,6 @@
 // Stand-in for the Telerik.Web.UI RadUpload control (only the members this project calls): renders file inputs in a
 // multipart form and gives the files posted through them as UploadedFiles.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Web;
@@ -30,17 +27,6 @@ namespace Telerik.Web.UI
         }
 
         /// <summary>
-        /// Accepted from markup and not used: the inputs have no extra buttons.
-        /// </summary>
-        public string ControlObjectsVisibility { get; set; }
-
-        /// <summary>
-        /// Accepted from markup and not used: every posted file is listed in UploadedFiles.
-        /// </summary>
-        [TypeConverter(typeof(StringArrayConverter))]
-        public string[] AllowedFileExtensions { get; set; }
-
-        /// <summary>
         /// The files posted through this control's inputs, in input order; inputs left empty are skipped.
         /// </summary>
         public UploadedFileCollection UploadedFiles
@@ -60,7 +46,7 @@ namespace Telerik.Web.UI
 
         private UploadedFileCollection CollectUploadedFiles()
         {
-            List<UploadedFile> files = new List<UploadedFile>();
+            UploadedFileCollection files = new UploadedFileCollection();
             HttpContext context = Context;
             if (context != null && context.Request.HttpMethod == "POST")
             {
@@ -75,13 +61,7 @@ namespace Telerik.Web.UI
                         files.Add(new UploadedFile(file));
                 }
             }
-            return new UploadedFileCollection(files);
-        }
-
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            EnsureMultipartForm();
+            return files;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -157,33 +137,7 @@ namespace Telerik.Web.UI
         }
     }
 
-    public class UploadedFileCollection : IEnumerable<UploadedFile>
+    public class UploadedFileCollection : StandInCollection<UploadedFile>
     {
-        private readonly List<UploadedFile> _files;
-
-        public UploadedFileCollection(List<UploadedFile> files)
-        {
-            _files = files;
-        }
-
-        public int Count
-        {
-            get { return _files.Count; }
-        }
-
-        public UploadedFile this[int index]
-        {
-            get { return _files[index]; }
-        }
-
-        public IEnumerator<UploadedFile> GetEnumerator()
-        {
-            return _files.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 }

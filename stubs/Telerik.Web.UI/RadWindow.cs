@@ -1,8 +1,7 @@
 // Stand-in for the Telerik.Web.UI RadWindow control (only the members this project uses): the page in NavigateUrl opens
-// in a browser window (window.open, named after the RadWindow's ClientID). Client code opens it with
-// $find("<%= rwX.ClientID %>").show() (setUrl(url) first to change the page) or radopen(url, "rwX"). When the popup
-// page calls GetRadWindow().close(arg), the opener's OnClientClose function gets (window, args) with args.get_argument().
-using System;
+// in a browser window (window.open, named after the RadWindow's ClientID). Client code opens it with radopen(url, "rwX").
+// When the popup page calls GetRadWindow().close(arg), the opener's OnClientClose function gets (window, args) with
+// args.get_argument().
 using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -24,31 +23,12 @@ namespace Telerik.Web.UI
         }
 
         /// <summary>
-        /// Opens the window as soon as the page has loaded.
-        /// </summary>
-        public bool VisibleOnPageLoad
-        {
-            get
-            {
-                object o = ViewState["VisibleOnPageLoad"];
-                return o != null && (bool)o;
-            }
-            set { ViewState["VisibleOnPageLoad"] = value; }
-        }
-
-        /// <summary>
         /// Name of a global JavaScript function called as f(window, args) when the window closes.
         /// </summary>
         public string OnClientClose
         {
             get { return (string)ViewState["OnClientClose"] ?? string.Empty; }
             set { ViewState["OnClientClose"] = value; }
-        }
-
-        protected override void OnPreRender(EventArgs e)
-        {
-            base.OnPreRender(e);
-            RadWindowManager.RegisterScript(Page);
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -63,8 +43,7 @@ namespace Telerik.Web.UI
                 ",title:" + ClientComponents.Quote(Title) +
                 ",width:" + PixelsOf(Width) +
                 ",height:" + PixelsOf(Height) +
-                ",onClientClose:" + ClientComponents.Quote(OnClientClose) +
-                ",visibleOnPageLoad:" + (VisibleOnPageLoad ? "true" : "false") + "});");
+                ",onClientClose:" + ClientComponents.Quote(OnClientClose) + "});");
             writer.RenderEndTag();
         }
 

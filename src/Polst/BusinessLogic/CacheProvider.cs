@@ -24,9 +24,7 @@ namespace Polst.BusinessLogic
         public const string HospiceListKey = ListKeyPrefix + "Hospices";
         public const string SignatureRelationshipListKey = ListKeyPrefix + "SignatureRelationships";
         public const string HCPTitleListKey = ListKeyPrefix + "HCPTitles";
-        /// <summary>List of Certification (CertProvider).</summary>
-        public const string CertListKey = ListKeyPrefix + "Certs";
-        /// <summary>DataTable of certs (PolstFormProvider.GetCertList).</summary>
+        /// <summary>DataTable of certs (PolstFormProvider.GetCertList, read by CertProvider too).</summary>
         public const string CertTableKey = ListKeyPrefix + "CertTable";
         public const string ZipCodeCountyTableKey = ListKeyPrefix + "ZipCodeCounties";
         public const string MedInterventionTableKey = ListKeyPrefix + "MedInterventions";

@@ -94,7 +94,8 @@ namespace Polst.BusinessLogic
 
         /// <summary>
         /// The changes from original to edited as "X changed from A to B; ..."; empty when nothing
-        /// differs. A new form is described as such. Properties named in ignore are skipped.
+        /// differs. A new form is described as such. ignore is not read (its only caller passes an
+        /// empty list).
         /// </summary>
         public string Compare(POLSTForm original, POLSTForm edited, List<string> ignore)
         {
@@ -112,10 +113,6 @@ namespace Polst.BusinessLogic
             }
 
             HashSet<string> skip = new HashSet<string>(NotCompared, StringComparer.OrdinalIgnoreCase);
-            if (ignore != null)
-            {
-                skip.UnionWith(ignore);
-            }
 
             List<string> changes = new List<string>();
             foreach (PropertyInfo property in typeof(POLSTForm).GetProperties(BindingFlags.Public | BindingFlags.Instance))
@@ -130,7 +127,7 @@ namespace Polst.BusinessLogic
 
                 if (property.PropertyType == typeof(PolstFormSender))
                 {
-                    CompareSender((PolstFormSender)before, (PolstFormSender)after, skip, changes);
+                    CompareSender((PolstFormSender)before, (PolstFormSender)after, changes);
                 }
                 else if (property.PropertyType == typeof(ScannedForm))
                 {
@@ -169,7 +166,7 @@ namespace Polst.BusinessLogic
             return string.Join("; ", changes);
         }
 
-        private void CompareSender(PolstFormSender before, PolstFormSender after, HashSet<string> skip, List<string> changes)
+        private void CompareSender(PolstFormSender before, PolstFormSender after, List<string> changes)
         {
             if (before == null)
             {
@@ -181,10 +178,6 @@ namespace Polst.BusinessLogic
             }
             foreach (PropertyInfo property in typeof(PolstFormSender).GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (skip.Contains("Sender." + property.Name))
-                {
-                    continue;
-                }
                 string textBefore = Text(property.Name, property.GetValue(before, null));
                 string textAfter = Text(property.Name, property.GetValue(after, null));
                 if (textBefore != textAfter)

@@ -58,27 +58,7 @@ namespace Polst.BusinessLogic
             POLSTForm form = new POLSTForm();
             form.ParticipantId = participantId;
             form.FormStatus = POLSTForm.Registry_Form_Status.Pending;
-            form.RegistryFormVersionId = PolstDb.Value<POLSTForm.RegistryFormVersion>(row, "rformversionid");
-            form.CPRId = PolstDb.Value<int>(row, "cprid");
-            form.MedinterventionId = PolstDb.Value<int>(row, "medinterventionid");
-            form.MedInterventionAdditionOrders = PolstDb.Text(row, "medinterventionadditionorders");
-            form.AntibioticId = PolstDb.Value<int>(row, "antibioticid");
-            form.AANId = PolstDb.Value<int>(row, "aanid");
-            form.AANAdditionOrders = PolstDb.Text(row, "aanadditionorders");
-            form.AdditionalInformation = PolstDb.Text(row, "additionalinformation");
-            form.FormIsSigned = PolstDb.Value<bool>(row, "formissigned");
-            form.SignerRelationId = PolstDb.Value<int>(row, "signerrelationid");
-            form.SignerRelationDesc = PolstDb.Text(row, "signerrelationdesc");
-            form.BackPageMissing = PolstDb.Value<bool>(row, "backpagemissing");
-            form.FilledOutByHCP = PolstDb.Value<bool?>(row, "filledoutbyhcp");
-            form.HCPFillerTitleId = PolstDb.Value<int>(row, "hcpfillertitleid");
-            form.PCPIsSignerId = PolstDb.Value<POLSTForm.PCPIsSigner>(row, "pcpissignerid");
-            form.SigningPhysName = PolstDb.Text(row, "signingphysname");
-            form.SigningPhysCertId = PolstDb.Value<int?>(row, "signingphyscertid");
-            form.SigningPhysLicenses = PolstDb.Text(row, "signingphyslicenses");
-            form.SigningPhysLicenseExpireDate = PolstDb.Value<DateTime?>(row, "signingphyslicenseexpiredate");
-            form.SigningPhysVerified = PolstDb.Value<bool>(row, "signingphysverified");
-            form.ROOtherNote = PolstDb.Text(row, "rootthernote");
+            PolstFormMapper.FormDataFromRow(form, row);
             form.DateReceived = PolstDb.Value<DateTime?>(row, "datereceived") ?? submittedDate;
             // polstform needs a signing date; a submission without one counts from its receipt.
             form.SigningPhysDate = PolstDb.Value<DateTime?>(row, "signingphysdate") ?? form.DateReceived;

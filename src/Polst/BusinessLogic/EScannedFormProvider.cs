@@ -15,7 +15,7 @@ namespace Polst.BusinessLogic
         public EScannedFormWithContent GetEScannedFormWithContent(int eScannedFormId)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT escannedformid, filename, contenttype, content FROM ep_scannedform WHERE escannedformid = @id",
+                "SELECT filename, contenttype, content FROM ep_scannedform WHERE escannedformid = @id",
                 PolstDb.Param("id", eScannedFormId));
             if (table.Rows.Count == 0)
             {
@@ -25,7 +25,6 @@ namespace Polst.BusinessLogic
             DataRow row = table.Rows[0];
             return new EScannedFormWithContent
             {
-                Id = PolstDb.Value<int>(row, "escannedformid"),
                 FileName = PolstDb.Value<string>(row, "filename"),
                 ContentType = PolstDb.Value<string>(row, "contenttype"),
                 Form = PolstDb.Value<byte[]>(row, "content") ?? new byte[0]

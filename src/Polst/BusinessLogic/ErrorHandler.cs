@@ -34,13 +34,7 @@ namespace Polst.BusinessLogic
                 {
                     return;
                 }
-                string from = ConfigurationManager.AppSettings["ErrorEmailFrom"];
-                if (string.IsNullOrWhiteSpace(from))
-                {
-                    from = to;
-                }
-
-                using (MailMessage message = new MailMessage(from, to))
+                using (MailMessage message = new MailMessage(ConfigurationManager.AppSettings["ErrorEmailFrom"], to))
                 using (SmtpClient client = new SmtpClient())
                 {
                     // Mono's SmtpClient takes only the network settings from the configuration, so

@@ -20,7 +20,7 @@ namespace Polst.BusinessLogic
         public void InsertHCPTitle(string Name, bool Active)
         {
             PolstDb.Execute("INSERT INTO hcptitle (hcptitle, active) VALUES (@hcptitle, @active)",
-                PolstDb.Param("hcptitle", Clean(Name)),
+                PolstDb.Param("hcptitle", PolstDb.Clean(Name)),
                 PolstDb.Param("active", Active));
             new CacheProvider().ClearPolstDBListCache();
         }
@@ -28,15 +28,10 @@ namespace Polst.BusinessLogic
         public void UpdateHCPTitle(int Id, string Name, bool Active)
         {
             PolstDb.Execute("UPDATE hcptitle SET hcptitle = @hcptitle, active = @active WHERE hcptitleid = @hcptitleid",
-                PolstDb.Param("hcptitle", Clean(Name)),
+                PolstDb.Param("hcptitle", PolstDb.Clean(Name)),
                 PolstDb.Param("active", Active),
                 PolstDb.Param("hcptitleid", Id));
             new CacheProvider().ClearPolstDBListCache();
-        }
-
-        private static string Clean(string name)
-        {
-            return name == null ? string.Empty : name.Trim();
         }
 
         private static List<HCPTitle> LoadTitles()

@@ -20,7 +20,7 @@ namespace Polst.BusinessLogic
         public void InsertHospice(string Name, bool Active)
         {
             PolstDb.Execute("INSERT INTO hospice (hospice, active) VALUES (@hospice, @active)",
-                PolstDb.Param("hospice", Clean(Name)),
+                PolstDb.Param("hospice", PolstDb.Clean(Name)),
                 PolstDb.Param("active", Active));
             new CacheProvider().ClearPolstDBListCache();
         }
@@ -28,15 +28,10 @@ namespace Polst.BusinessLogic
         public void UpdateHospice(int Id, string Name, bool Active)
         {
             PolstDb.Execute("UPDATE hospice SET hospice = @hospice, active = @active WHERE hospiceid = @hospiceid",
-                PolstDb.Param("hospice", Clean(Name)),
+                PolstDb.Param("hospice", PolstDb.Clean(Name)),
                 PolstDb.Param("active", Active),
                 PolstDb.Param("hospiceid", Id));
             new CacheProvider().ClearPolstDBListCache();
-        }
-
-        private static string Clean(string name)
-        {
-            return name == null ? string.Empty : name.Trim();
         }
 
         private static List<Hospice> LoadHospices()

@@ -20,16 +20,14 @@ namespace Polst.BusinessLogic
 
         private const string SelectParticipant =
             "SELECT p.*, g.gender AS gendername, c.county AS countyname, fa.name AS facilityname, "
-            + "h.hospice AS hospicename, ps.participantstatus AS participantstatusname, ms.state AS mailingstatename, "
+            + "h.hospice AS hospicename, "
             + "cu.userid AS cu_userid, cu.username AS cu_username, cu.firstname AS cu_firstname, cu.lastname AS cu_lastname, cu.role AS cu_role, "
             + "mu.userid AS mu_userid, mu.username AS mu_username, mu.firstname AS mu_firstname, mu.lastname AS mu_lastname, mu.role AS mu_role "
             + "FROM participant p "
-            + "JOIN participantstatus ps ON ps.participantstatusid = p.participantstatusid "
             + "LEFT JOIN gender g ON g.genderid = p.genderid "
             + "LEFT JOIN county c ON c.countyid = p.countyid "
             + "LEFT JOIN facility fa ON fa.facilityid = p.facilityid "
             + "LEFT JOIN hospice h ON h.hospiceid = p.hospiceid "
-            + "LEFT JOIN state ms ON ms.stateid = p.mailingstateid "
             + "LEFT JOIN users cu ON cu.userid = p.createdby "
             + "LEFT JOIN users mu ON mu.userid = p.modifiedby ";
 
@@ -57,7 +55,7 @@ namespace Polst.BusinessLogic
                 }
 
                 participant = ParticipantFromRow(table.Rows[0]);
-                participant.POLSTForms = PolstFormMapper.LoadForms(connection, null,
+                participant.POLSTForms = PolstFormMapper.LoadForms(connection,
                     "WHERE f.participantid = @participantid", PolstDb.Param("participantid", participantId));
             }
 
@@ -95,8 +93,8 @@ namespace Polst.BusinessLogic
 
         /// <summary>
         /// Saves the participant's data and mailing address (not its forms), as modified now by
-        /// ModifiedBy (the signed-in user when not set). Runs in the given transaction, or on its
-        /// own connection when transaction is null.
+        /// ModifiedBy (the signed-in user when not set), on its own connection (every caller passes
+        /// a null transaction).
         /// </summary>
         public void UpdateParticipant(Participant p, NpgsqlTransaction transaction)
         {
@@ -111,7 +109,7 @@ namespace Polst.BusinessLogic
             parameters.Add(PolstDb.Param("modifieddate", p.ModifiedDate));
             parameters.Add(PolstDb.Param("participantid", p.ParticipantID));
 
-            Execute(transaction,
+            PolstDb.Execute(
                 "UPDATE participant SET lastname = @lastname, firstname = @firstname, middlename = @middlename, "
                 + "aliasname = @aliasname, ssn = @ssn, email = @email, birthmonth = @birthmonth, birthday = @birthday, "
                 + "birthyear = @birthyear, genderid = @genderid, incareof = @incareof, address = @address, "
@@ -122,7 +120,7 @@ namespace Polst.BusinessLogic
                 + "printdate = @printdate, participantstatusid = @participantstatusid, "
                 + "modifiedby = @modifiedby, modifieddate = @modifieddate "
                 + "WHERE participantid = @participantid",
-                parameters);
+                parameters.ToArray());
         }
 
         /// <summary>
@@ -165,18 +163,14 @@ namespace Polst.BusinessLogic
                 + "@mailingstateid, @mailingzip, @note, @printdate, @participantstatusid, @createdby, @createddate) "
                 + "RETURNING participantid, registryid";
 
-            if (transaction != null)
+            using (NpgsqlConnection connection = PolstDb.Open())
+            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, insert, parameters.ToArray()))
+            using (NpgsqlDataReader reader = command.ExecuteReader())
             {
-                Insert(transaction.Connection, transaction, insert, parameters, p);
+                reader.Read();
+                p.ParticipantID = reader.GetInt32(0);
+                p.RegistryId = reader.GetString(1);
             }
-            else
-            {
-                using (NpgsqlConnection connection = PolstDb.Open())
-                {
-                    Insert(connection, null, insert, parameters, p);
-                }
-            }
-            p.ParticipantStatusName = GetParticipantStatusName((int)p.ParticipantStatusId);
         }
 
         /// <summary>
@@ -196,15 +190,14 @@ namespace Polst.BusinessLogic
         public List<MatchingParticipant> GetMatchingParticipants(string lastName, string firstName, int birthDay, int birthMonth, int birthYear)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT p.participantid, p.registryid, p.lastname, p.firstname, p.middlename, p.birthmonth, p.birthday, "
-                + "p.birthyear, g.gender AS gendername, p.address, p.city, p.stateid, p.zip, "
+                "SELECT p.participantid, p.registryid, p.lastname, p.firstname, p.birthmonth, p.birthday, "
+                + "p.birthyear, p.address, p.city, "
                 + "ps.participantstatus AS participantstatusname, "
                 + "(SELECT f.polstformid FROM polstform f WHERE f.participantid = p.participantid AND f.rformstatusid = @active "
                 + "ORDER BY f.signingphysdate DESC, f.polstformid DESC LIMIT 1) AS validpolstformid, "
                 + "(SELECT count(*) FROM polstform f WHERE f.participantid = p.participantid) AS polstformcount "
                 + "FROM participant p "
                 + "JOIN participantstatus ps ON ps.participantstatusid = p.participantstatusid "
-                + "LEFT JOIN gender g ON g.genderid = p.genderid "
                 + "WHERE lower(trim(p.lastname)) = lower(trim(@lastname)) AND lower(trim(p.firstname)) = lower(trim(@firstname)) "
                 + "AND p.birthday = @birthday AND p.birthmonth = @birthmonth AND p.birthyear = @birthyear "
                 + "ORDER BY p.participantid",
@@ -224,15 +217,11 @@ namespace Polst.BusinessLogic
                     RegistryId = PolstDb.Text(row, "registryid"),
                     LastName = PolstDb.Text(row, "lastname"),
                     FirstName = PolstDb.Text(row, "firstname"),
-                    MiddleName = PolstDb.Text(row, "middlename"),
                     BirthMonth = PolstDb.Value<int>(row, "birthmonth"),
                     BirthDay = PolstDb.Value<int>(row, "birthday"),
                     BirthYear = PolstDb.Value<int>(row, "birthyear"),
-                    Gender = PolstDb.Text(row, "gendername"),
                     Address = PolstDb.Text(row, "address"),
                     City = PolstDb.Text(row, "city"),
-                    StateId = PolstDb.Text(row, "stateid"),
-                    Zip = PolstDb.Text(row, "zip"),
                     ParticipantStatusName = PolstDb.Text(row, "participantstatusname"),
                     ValidPolstFormId = PolstDb.Value<int?>(row, "validpolstformid"),
                     PolstFormCount = PolstDb.Value<int>(row, "polstformcount")
@@ -255,23 +244,10 @@ namespace Polst.BusinessLogic
             Participant p = new Participant();
             p.ParticipantID = PolstDb.Value<int>(r, "participantid");
             p.RegistryId = PolstDb.Text(r, "registryid");
-            p.LastName = PolstDb.Text(r, "lastname");
-            p.FirstName = PolstDb.Text(r, "firstname");
-            p.MiddleName = PolstDb.Text(r, "middlename");
+            PersonFromRow(p, r);
             p.AliasName = PolstDb.Text(r, "aliasname");
             p.SSN = PolstDb.Text(r, "ssn");
-            p.Email = PolstDb.Text(r, "email");
-            p.BirthMonth = PolstDb.Value<int>(r, "birthmonth");
-            p.BirthDay = PolstDb.Value<int>(r, "birthday");
-            p.BirthYear = PolstDb.Value<int>(r, "birthyear");
-            p.GenderId = PolstDb.Text(r, "genderid");
-            p.Gender = PolstDb.Text(r, "gendername");
             p.InCareOf = PolstDb.Text(r, "incareof");
-            p.Address = PolstDb.Text(r, "address");
-            p.ApartmentNumber = PolstDb.Text(r, "apartmentnumber");
-            p.City = PolstDb.Text(r, "city");
-            p.StateId = PolstDb.Text(r, "stateid");
-            p.Zip = PolstDb.Text(r, "zip");
             p.CountyId = PolstDb.Value<int?>(r, "countyid");
             p.County = PolstDb.Text(r, "countyname");
             p.FacilityId = PolstDb.Value<int?>(r, "facilityid");
@@ -287,7 +263,6 @@ namespace Polst.BusinessLogic
                     Address = PolstDb.Text(r, "mailingaddress"),
                     AptNumber = PolstDb.Text(r, "mailingaptnumber"),
                     City = PolstDb.Text(r, "mailingcity"),
-                    State = PolstDb.Text(r, "mailingstatename"),
                     StateId = PolstDb.Text(r, "mailingstateid"),
                     Zip = PolstDb.Text(r, "mailingzip")
                 };
@@ -296,12 +271,33 @@ namespace Polst.BusinessLogic
             p.Note = PolstDb.Text(r, "note");
             p.PrintDate = PolstDb.Value<DateTime?>(r, "printdate");
             p.ParticipantStatusId = PolstDb.Value<Participant.ParticipantStatus>(r, "participantstatusid");
-            p.ParticipantStatusName = PolstDb.Text(r, "participantstatusname");
             p.CreatedBy = PolstFormMapper.UserFromRow(r, "cu_");
             p.CreatedDate = PolstDb.Value<DateTime>(r, "createddate");
             p.ModifiedBy = PolstFormMapper.UserFromRow(r, "mu_");
             p.ModifiedDate = PolstDb.Value<DateTime>(r, "modifieddate");
             return p;
+        }
+
+        /// <summary>
+        /// The person's names, email, birth date, gender (its text in gendername) and residence
+        /// address, from a participant row or an ePOLST submission's (ep_participant) row.
+        /// </summary>
+        internal static void PersonFromRow(Participant p, DataRow r)
+        {
+            p.LastName = PolstDb.Text(r, "lastname");
+            p.FirstName = PolstDb.Text(r, "firstname");
+            p.MiddleName = PolstDb.Text(r, "middlename");
+            p.Email = PolstDb.Text(r, "email");
+            p.BirthMonth = PolstDb.Value<int>(r, "birthmonth");
+            p.BirthDay = PolstDb.Value<int>(r, "birthday");
+            p.BirthYear = PolstDb.Value<int>(r, "birthyear");
+            p.GenderId = PolstDb.Text(r, "genderid");
+            p.Gender = PolstDb.Text(r, "gendername");
+            p.Address = PolstDb.Text(r, "address");
+            p.ApartmentNumber = PolstDb.Text(r, "apartmentnumber");
+            p.City = PolstDb.Text(r, "city");
+            p.StateId = PolstDb.Text(r, "stateid");
+            p.Zip = PolstDb.Text(r, "zip");
         }
 
         /// <summary>
@@ -343,33 +339,6 @@ namespace Polst.BusinessLogic
                 PolstDb.Param("printdate", p.PrintDate),
                 PolstDb.Param("participantstatusid", (int)p.ParticipantStatusId)
             };
-        }
-
-        private static void Execute(NpgsqlTransaction transaction, string sql, List<NpgsqlParameter> parameters)
-        {
-            if (transaction != null)
-            {
-                using (NpgsqlCommand command = PolstDb.CreateCommand(transaction.Connection, transaction, sql, parameters.ToArray()))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
-            else
-            {
-                PolstDb.Execute(sql, parameters.ToArray());
-            }
-        }
-
-        private static void Insert(NpgsqlConnection connection, NpgsqlTransaction transaction, string sql,
-            List<NpgsqlParameter> parameters, Participant p)
-        {
-            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, transaction, sql, parameters.ToArray()))
-            using (NpgsqlDataReader reader = command.ExecuteReader())
-            {
-                reader.Read();
-                p.ParticipantID = reader.GetInt32(0);
-                p.RegistryId = reader.GetString(1);
-            }
         }
 
         private static string NullIfEmpty(string value)

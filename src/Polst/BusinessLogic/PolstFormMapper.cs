@@ -32,9 +32,7 @@ namespace Polst.BusinessLogic
             + "ht.hcptitle AS hcpfillertitle, "
             + "ct.cert AS signingphyscert, "
             + "ar.rfarchivedreason AS archivedreason, "
-            + "sf.scannedformid AS sf_scannedformid, sf.filename AS sf_filename, sf.contenttype AS sf_contenttype, "
-            + "sf.contentlength AS sf_contentlength, sf.scannedformstatusid AS sf_scannedformstatusid, "
-            + "sf.uploadedby AS sf_uploadedby, sf.uploadeddate AS sf_uploadeddate, "
+            + "sf.scannedformid AS sf_scannedformid, sf.filename AS sf_filename, "
             + "cu.userid AS cu_userid, cu.username AS cu_username, cu.firstname AS cu_firstname, cu.lastname AS cu_lastname, cu.role AS cu_role, "
             + "mu.userid AS mu_userid, mu.username AS mu_username, mu.firstname AS mu_firstname, mu.lastname AS mu_lastname, mu.role AS mu_role, "
             + "au.username AS au_username "
@@ -50,38 +48,13 @@ namespace Polst.BusinessLogic
             + "LEFT JOIN users au ON au.userid = f.archivedby ";
 
         /// <summary>
-        /// The participant's forms with their ROI ids, newest signing date first.
-        /// </summary>
-        internal static List<POLSTForm> GetFormsOfParticipant(int participantId)
-        {
-            using (NpgsqlConnection connection = PolstDb.Open())
-            {
-                return LoadForms(connection, null, "WHERE f.participantid = @participantid",
-                    PolstDb.Param("participantid", participantId));
-            }
-        }
-
-        /// <summary>
-        /// The form with its ROI ids; null when there is none.
-        /// </summary>
-        internal static POLSTForm GetForm(int polstFormId)
-        {
-            using (NpgsqlConnection connection = PolstDb.Open())
-            {
-                return LoadForms(connection, null, "WHERE f.polstformid = @polstformid",
-                    PolstDb.Param("polstformid", polstFormId)).FirstOrDefault();
-            }
-        }
-
-        /// <summary>
         /// The forms that the WHERE clause selects (columns of polstform as f.*), with their ROI
-        /// ids, newest signing date first. transaction may be null.
+        /// ids, newest signing date first.
         /// </summary>
-        internal static List<POLSTForm> LoadForms(NpgsqlConnection connection, NpgsqlTransaction transaction,
-            string where, params NpgsqlParameter[] parameters)
+        internal static List<POLSTForm> LoadForms(NpgsqlConnection connection, string where, params NpgsqlParameter[] parameters)
         {
             DataTable table = new DataTable();
-            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, transaction,
+            using (NpgsqlCommand command = PolstDb.CreateCommand(connection,
                 SelectForms + where + " ORDER BY f.signingphysdate DESC, f.polstformid DESC", parameters))
             using (NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(command))
             {
@@ -93,7 +66,7 @@ namespace Polst.BusinessLogic
             {
                 forms.Add(PolstFormFromRow(row));
             }
-            LoadROIIds(connection, transaction, forms);
+            LoadROIIds(connection, forms);
             return forms;
         }
 
@@ -107,37 +80,13 @@ namespace Polst.BusinessLogic
             form.ParticipantId = PolstDb.Value<int>(r, "participantid");
             form.FormStatus = PolstDb.Value<POLSTForm.Registry_Form_Status>(r, "rformstatusid");
             form.FormStatusName = PolstDb.Text(r, "formstatusname");
-            form.RegistryFormVersionId = PolstDb.Value<POLSTForm.RegistryFormVersion>(r, "rformversionid");
             form.ScannedForm = ScannedFormFromRow(r);
+            FormDataFromRow(form, r);
 
-            form.CPRId = PolstDb.Value<int>(r, "cprid");
-            form.MedinterventionId = PolstDb.Value<int>(r, "medinterventionid");
-            form.MedInterventionAdditionOrders = PolstDb.Text(r, "medinterventionadditionorders");
-            form.AntibioticId = PolstDb.Value<int>(r, "antibioticid");
-            form.AANId = PolstDb.Value<int>(r, "aanid");
-            form.AANAdditionOrders = PolstDb.Text(r, "aanadditionorders");
-            form.AdditionalInformation = PolstDb.Text(r, "additionalinformation");
-
-            form.FormIsSigned = PolstDb.Value<bool>(r, "formissigned");
-            form.SignerRelationId = PolstDb.Value<int>(r, "signerrelationid");
             form.SignerRelation = PolstDb.Text(r, "signerrelation");
-            form.SignerRelationDesc = PolstDb.Text(r, "signerrelationdesc");
-
-            form.BackPageMissing = PolstDb.Value<bool>(r, "backpagemissing");
-            form.FilledOutByHCP = PolstDb.Value<bool?>(r, "filledoutbyhcp");
-            form.HCPFillerTitleId = PolstDb.Value<int>(r, "hcpfillertitleid");
             form.HCPFillerTitle = PolstDb.Text(r, "hcpfillertitle");
-            form.PCPIsSignerId = PolstDb.Value<POLSTForm.PCPIsSigner>(r, "pcpissignerid");
-
-            form.SigningPhysName = PolstDb.Text(r, "signingphysname");
-            form.SigningPhysCertId = PolstDb.Value<int?>(r, "signingphyscertid");
             form.SigningPhysCert = PolstDb.Text(r, "signingphyscert");
-            form.SigningPhysLicenses = PolstDb.Text(r, "signingphyslicenses");
-            form.SigningPhysLicenseExpireDate = PolstDb.Value<DateTime?>(r, "signingphyslicenseexpiredate");
             form.SigningPhysDate = PolstDb.Value<DateTime>(r, "signingphysdate");
-            form.SigningPhysVerified = PolstDb.Value<bool>(r, "signingphysverified");
-
-            form.ROOtherNote = PolstDb.Text(r, "rootthernote");
 
             form.DateReceived = PolstDb.Value<DateTime>(r, "datereceived");
             form.NoSenderRequired = PolstDb.Value<bool>(r, "nosenderrequired");
@@ -179,6 +128,41 @@ namespace Polst.BusinessLogic
         }
 
         /// <summary>
+        /// The form's answers that polstform and an ePOLST submission's form (ep_registryform)
+        /// both hold, by the same column names: version, sections A to D, signer, back page,
+        /// signing physician (but the signing date) and the ROI note.
+        /// </summary>
+        internal static void FormDataFromRow(POLSTForm form, DataRow r)
+        {
+            form.RegistryFormVersionId = PolstDb.Value<POLSTForm.RegistryFormVersion>(r, "rformversionid");
+
+            form.CPRId = PolstDb.Value<int>(r, "cprid");
+            form.MedinterventionId = PolstDb.Value<int>(r, "medinterventionid");
+            form.MedInterventionAdditionOrders = PolstDb.Text(r, "medinterventionadditionorders");
+            form.AntibioticId = PolstDb.Value<int>(r, "antibioticid");
+            form.AANId = PolstDb.Value<int>(r, "aanid");
+            form.AANAdditionOrders = PolstDb.Text(r, "aanadditionorders");
+            form.AdditionalInformation = PolstDb.Text(r, "additionalinformation");
+
+            form.FormIsSigned = PolstDb.Value<bool>(r, "formissigned");
+            form.SignerRelationId = PolstDb.Value<int>(r, "signerrelationid");
+            form.SignerRelationDesc = PolstDb.Text(r, "signerrelationdesc");
+
+            form.BackPageMissing = PolstDb.Value<bool>(r, "backpagemissing");
+            form.FilledOutByHCP = PolstDb.Value<bool?>(r, "filledoutbyhcp");
+            form.HCPFillerTitleId = PolstDb.Value<int>(r, "hcpfillertitleid");
+            form.PCPIsSignerId = PolstDb.Value<POLSTForm.PCPIsSigner>(r, "pcpissignerid");
+
+            form.SigningPhysName = PolstDb.Text(r, "signingphysname");
+            form.SigningPhysCertId = PolstDb.Value<int?>(r, "signingphyscertid");
+            form.SigningPhysLicenses = PolstDb.Text(r, "signingphyslicenses");
+            form.SigningPhysLicenseExpireDate = PolstDb.Value<DateTime?>(r, "signingphyslicenseexpiredate");
+            form.SigningPhysVerified = PolstDb.Value<bool>(r, "signingphysverified");
+
+            form.ROOtherNote = PolstDb.Text(r, "rootthernote");
+        }
+
+        /// <summary>
         /// The user whose columns carry the prefix (prefix + userid, username, firstname, lastname,
         /// role); null when prefix + userid is NULL.
         /// </summary>
@@ -205,31 +189,26 @@ namespace Polst.BusinessLogic
         {
             if (r.IsNull("sf_scannedformid"))
             {
-                return new ScannedForm { ScannedFormId = 0, FileName = string.Empty, ContentType = string.Empty };
+                return new ScannedForm { ScannedFormId = 0, FileName = string.Empty };
             }
             return new ScannedForm
             {
                 ScannedFormId = PolstDb.Value<int>(r, "sf_scannedformid"),
-                FileName = PolstDb.Text(r, "sf_filename"),
-                ContentType = PolstDb.Text(r, "sf_contenttype"),
-                ContentLength = PolstDb.Value<int>(r, "sf_contentlength"),
-                Status = PolstDb.Value<ScannedForm.FormStatus>(r, "sf_scannedformstatusid"),
-                UploadedBy = PolstDb.Value<Guid>(r, "sf_uploadedby"),
-                UploadedDate = PolstDb.Value<DateTime>(r, "sf_uploadeddate")
+                FileName = PolstDb.Text(r, "sf_filename")
             };
         }
 
         /// <summary>
         /// Fills ROIIds of the forms from polstform_roi, in roi id order.
         /// </summary>
-        private static void LoadROIIds(NpgsqlConnection connection, NpgsqlTransaction transaction, List<POLSTForm> forms)
+        private static void LoadROIIds(NpgsqlConnection connection, List<POLSTForm> forms)
         {
             if (forms.Count == 0)
             {
                 return;
             }
             Dictionary<int, POLSTForm> byId = forms.ToDictionary(f => f.PolstFormId);
-            using (NpgsqlCommand command = PolstDb.CreateCommand(connection, transaction,
+            using (NpgsqlCommand command = PolstDb.CreateCommand(connection,
                 "SELECT polstformid, roiid FROM polstform_roi WHERE polstformid = ANY(@ids) ORDER BY polstformid, roiid",
                 PolstDb.Param("ids", byId.Keys.ToArray())))
             using (NpgsqlDataReader reader = command.ExecuteReader())

@@ -141,26 +141,21 @@ namespace Polst.BusinessLogic
 
         /// <summary>
         /// The forms of one status with their registrants, for the forms list: polstformid,
-        /// participantid, registryid, lastname, firstname, middlename, birthdate (M/d/yyyy),
-        /// rformstatusid, rformstatus, rformversion, signingphysdate, datereceived, scannedformid,
-        /// filename, createddate, createdbyname, modifieddate, modifiedbyname.
+        /// participantid, registryid, lastname, firstname, birthdate (M/d/yyyy), rformversion,
+        /// signingphysdate, datereceived, filename, createddate, createdbyname.
         /// </summary>
         public DataTable GetPolstFormsByStatus(int statusId)
         {
             return PolstDb.Fill(
-                "SELECT pf.polstformid, pf.participantid, p.registryid, p.lastname, p.firstname, p.middlename, " +
+                "SELECT pf.polstformid, pf.participantid, p.registryid, p.lastname, p.firstname, " +
                 "concat_ws('/', p.birthmonth, p.birthday, p.birthyear) AS birthdate, " +
-                "pf.rformstatusid, s.rformstatus, v.rformversion, pf.signingphysdate, pf.datereceived, " +
-                "pf.scannedformid, sf.filename, pf.createddate, " +
-                "trim(concat_ws(' ', cu.firstname, cu.lastname)) AS createdbyname, pf.modifieddate, " +
-                "trim(concat_ws(' ', mu.firstname, mu.lastname)) AS modifiedbyname " +
+                "v.rformversion, pf.signingphysdate, pf.datereceived, sf.filename, pf.createddate, " +
+                "trim(concat_ws(' ', cu.firstname, cu.lastname)) AS createdbyname " +
                 "FROM polstform pf " +
                 "JOIN participant p ON p.participantid = pf.participantid " +
-                "JOIN registryformstatus s ON s.rformstatusid = pf.rformstatusid " +
                 "JOIN registryformversion v ON v.rformversionid = pf.rformversionid " +
                 "LEFT JOIN scannedform sf ON sf.scannedformid = pf.scannedformid " +
                 "LEFT JOIN users cu ON cu.userid = pf.createdby " +
-                "LEFT JOIN users mu ON mu.userid = pf.modifiedby " +
                 "WHERE pf.rformstatusid = @statusid ORDER BY pf.polstformid",
                 PolstDb.Param("statusid", statusId));
         }
@@ -270,10 +265,6 @@ namespace Polst.BusinessLogic
             }
 
             form.FormStatusName = GetStatusName(form.FormStatus);
-            if (ScannedFormIdOf(form) != null)
-            {
-                form.ScannedForm.Status = ScannedForm.FormStatus.Assigned;
-            }
             SetModified(form, update.UpdatedBy, updateDate, update.UpdateNotes);
         }
 
@@ -332,10 +323,6 @@ namespace Polst.BusinessLogic
             }
 
             form.FormStatusName = GetStatusName(form.FormStatus);
-            if (ScannedFormIdOf(form) != null)
-            {
-                form.ScannedForm.Status = ScannedForm.FormStatus.Assigned;
-            }
 
             if (addToCurrentParticipant && HttpContext.Current != null && HttpContext.Current.Session != null)
             {

@@ -11,27 +11,13 @@ namespace Polst.BusinessLogic
     /// </summary>
     public class ScannedFormProvider
     {
-        private const string SelectScannedForms =
-            "SELECT sf.scannedformid, sf.filename, sf.contenttype, sf.contentlength, sf.scannedformstatusid, " +
-            "st.scannedformstatus, sf.uploadedby, trim(concat_ws(' ', u.firstname, u.lastname)) AS uploadedbyname, " +
-            "u.username AS uploadedbyusername, sf.uploadeddate, pf.polstformid, pf.participantid, p.registryid, " +
-            "trim(concat_ws(', ', p.lastname, p.firstname)) AS participantname " +
-            "FROM scannedform sf " +
-            "JOIN scannedformstatus st ON st.scannedformstatusid = sf.scannedformstatusid " +
-            "LEFT JOIN users u ON u.userid = sf.uploadedby " +
-            "LEFT JOIN LATERAL (SELECT polstformid, participantid FROM polstform WHERE scannedformid = sf.scannedformid " +
-            "ORDER BY polstformid DESC LIMIT 1) pf ON true " +
-            "LEFT JOIN participant p ON p.participantid = pf.participantid " +
-            "WHERE sf.scannedformstatusid = @status ";
-
         /// <summary>
         /// The scanned form without its content; null when there is none with this id.
         /// </summary>
         public ScannedForm GetScannedForm(int scannedFormId)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT scannedformid, filename, contenttype, contentlength, scannedformstatusid, uploadedby, uploadeddate " +
-                "FROM scannedform WHERE scannedformid = @id",
+                "SELECT scannedformid, filename FROM scannedform WHERE scannedformid = @id",
                 PolstDb.Param("id", scannedFormId));
             if (table.Rows.Count == 0)
             {
@@ -41,12 +27,7 @@ namespace Polst.BusinessLogic
             return new ScannedForm
             {
                 ScannedFormId = PolstDb.Value<int>(row, "scannedformid"),
-                FileName = PolstDb.Value<string>(row, "filename"),
-                ContentType = PolstDb.Value<string>(row, "contenttype"),
-                ContentLength = PolstDb.Value<int>(row, "contentlength"),
-                Status = PolstDb.Value<ScannedForm.FormStatus>(row, "scannedformstatusid"),
-                UploadedBy = PolstDb.Value<Guid>(row, "uploadedby"),
-                UploadedDate = PolstDb.Value<DateTime>(row, "uploadeddate")
+                FileName = PolstDb.Value<string>(row, "filename")
             };
         }
 
@@ -78,24 +59,20 @@ namespace Polst.BusinessLogic
         }
 
         /// <summary>
-        /// The scanned forms of a status by file name: ScannedFormID, FileName, ContentType,
-        /// ContentLength, ScannedFormStatusID, ScannedFormStatus, UploadedBy, UploadedByName,
-        /// UploadedByUserName, UploadedDate, and for a form on a POLST form its PolstFormID,
-        /// ParticipantID, RegistryID, ParticipantName.
+        /// The scanned forms of a status by file name, columns as SelectScannedForms.
         /// </summary>
         public DataTable GetScannedForms(ScannedForm.FormStatus status)
         {
-            return PolstDb.Fill(SelectScannedForms + "ORDER BY sf.filename, sf.scannedformid",
-                PolstDb.Param("status", (int)status));
+            return SelectScannedForms((int)status, "sf.filename, sf.scannedformid");
         }
 
         /// <summary>
         /// The scanned forms grid's select method (status 1: new, 2: on a POLST form), columns as
-        /// GetScannedForms, in upload order.
+        /// SelectScannedForms, in upload order.
         /// </summary>
         public DataTable GetScannedFormsByStatus(int status)
         {
-            return PolstDb.Fill(SelectScannedForms + "ORDER BY sf.scannedformid", PolstDb.Param("status", status));
+            return SelectScannedForms(status, "sf.scannedformid");
         }
 
         /// <summary>
@@ -108,12 +85,7 @@ namespace Polst.BusinessLogic
 
             ScannedForm form = new ScannedForm
             {
-                FileName = fileName,
-                ContentType = contentType,
-                ContentLength = contentLength,
-                Status = status,
-                UploadedBy = uploadedBy == null ? Guid.Empty : uploadedBy.UserID,
-                UploadedDate = uploadedDate
+                FileName = fileName
             };
 
             object id = PolstDb.Scalar(
@@ -121,13 +93,32 @@ namespace Polst.BusinessLogic
                 "VALUES (@filename, @contenttype, @contentlength, @content, @status, @uploadedby, @uploadeddate) RETURNING scannedformid",
                 PolstDb.Param("filename", fileName),
                 PolstDb.Param("contenttype", contentType),
-                PolstDb.Param("contentlength", form.ContentLength),
+                PolstDb.Param("contentlength", contentLength),
                 PolstDb.Param("content", content),
                 PolstDb.Param("status", (int)status),
-                PolstDb.Param("uploadedby", form.UploadedBy == Guid.Empty ? (object)null : form.UploadedBy),
+                PolstDb.Param("uploadedby", uploadedBy == null || uploadedBy.UserID == Guid.Empty ? (object)null : uploadedBy.UserID),
                 PolstDb.Param("uploadeddate", uploadedDate));
             form.ScannedFormId = Convert.ToInt32(id);
             return form;
+        }
+
+        /// <summary>
+        /// The scanned forms of a status in the given order: ScannedFormID, FileName,
+        /// UploadedByName, UploadedDate, and for a form on a POLST form its RegistryID and
+        /// ParticipantName.
+        /// </summary>
+        private static DataTable SelectScannedForms(int status, string orderBy)
+        {
+            return PolstDb.Fill(
+                "SELECT sf.scannedformid, sf.filename, trim(concat_ws(' ', u.firstname, u.lastname)) AS uploadedbyname, " +
+                "sf.uploadeddate, p.registryid, trim(concat_ws(', ', p.lastname, p.firstname)) AS participantname " +
+                "FROM scannedform sf " +
+                "LEFT JOIN users u ON u.userid = sf.uploadedby " +
+                "LEFT JOIN LATERAL (SELECT participantid FROM polstform WHERE scannedformid = sf.scannedformid " +
+                "ORDER BY polstformid DESC LIMIT 1) pf ON true " +
+                "LEFT JOIN participant p ON p.participantid = pf.participantid " +
+                "WHERE sf.scannedformstatusid = @status ORDER BY " + orderBy,
+                PolstDb.Param("status", status));
         }
     }
 }

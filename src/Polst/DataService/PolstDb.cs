@@ -10,20 +10,13 @@ namespace Polst.DataService
     /// </summary>
     public static class PolstDb
     {
-        private static string _connectionString;
-
         /// <summary>
-        /// The connection string; by default ConnectionStrings["Polst"] of the configuration.
-        /// Tests may set it.
+        /// The connection string: ConnectionStrings["Polst"] of the configuration.
         /// </summary>
         public static string ConnectionString
         {
             get
             {
-                if (_connectionString != null)
-                {
-                    return _connectionString;
-                }
                 ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["Polst"];
                 if (settings == null || string.IsNullOrEmpty(settings.ConnectionString))
                 {
@@ -31,7 +24,6 @@ namespace Polst.DataService
                 }
                 return settings.ConnectionString;
             }
-            set { _connectionString = value; }
         }
 
         /// <summary>
@@ -50,6 +42,14 @@ namespace Polst.DataService
         public static NpgsqlParameter Param(string name, object value)
         {
             return new NpgsqlParameter(name, value ?? DBNull.Value);
+        }
+
+        /// <summary>
+        /// A list entry's name as it is stored: trimmed; empty for null.
+        /// </summary>
+        internal static string Clean(string name)
+        {
+            return name == null ? string.Empty : name.Trim();
         }
 
         /// <summary>
@@ -140,14 +140,6 @@ namespace Polst.DataService
         public static string Text(DataRow row, string column)
         {
             return Value<string>(row, column) ?? string.Empty;
-        }
-
-        /// <summary>
-        /// A column value of the reader's current row, converted as Value(DataRow, string).
-        /// </summary>
-        public static T Value<T>(IDataRecord record, string column)
-        {
-            return ConvertValue<T>(record[column]);
         }
 
         private static T ConvertValue<T>(object value)

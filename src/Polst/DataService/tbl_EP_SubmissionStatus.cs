@@ -8,15 +8,12 @@ namespace Polst.DataService
     public class tbl_EP_SubmissionStatus
     {
         /// <summary>
-        /// Ids of the ep_submissionstatus rows. ReceivedFromEPolst and Uploaded are the same
-        /// status: possible matches to review.
+        /// Ids of the ep_submissionstatus rows. ReceivedFromEPolst: possible matches to review.
         /// </summary>
         public enum SubmissionStatusType
         {
             ReceivedFromEPolst = 1,
-            Uploaded = 1,
             Pending = 2,
-            Matched = 3,
             Failure = 4
         }
 

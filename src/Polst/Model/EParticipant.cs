@@ -6,16 +6,11 @@ namespace Polst.Model
     public class EParticipant
     {
         /// <summary>
-        /// Ids of the ep_submissionstatus lookup rows. ReceivedFromEPolst and Uploaded are the
-        /// same status: possible matches to review.
+        /// Ids of the ep_submissionstatus lookup rows. Uploaded: possible matches to review.
         /// </summary>
         public enum EPolstStatus
         {
-            ReceivedFromEPolst = 1,
-            Uploaded = 1,
-            Pending = 2,
-            Matched = 3,
-            Failure = 4
+            Uploaded = 1
         }
     }
 }

@@ -10,17 +10,13 @@ namespace Polst.Model
         public string RegistryId { get; set; }
         public string LastName { get; set; }
         public string FirstName { get; set; }
-        public string MiddleName { get; set; }
         public int BirthMonth { get; set; }
         public int BirthDay { get; set; }
         public int BirthYear { get; set; }
         /// <summary>Birth date as M/d/yyyy.</summary>
         public string BirthDate { get; set; }
-        public string Gender { get; set; }
         public string Address { get; set; }
         public string City { get; set; }
-        public string StateId { get; set; }
-        public string Zip { get; set; }
         public string ParticipantStatusName { get; set; }
         /// <summary>Id of the participant's form in force (Active); null when there is none.</summary>
         public int? ValidPolstFormId { get; set; }

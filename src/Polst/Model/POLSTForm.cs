@@ -35,14 +35,11 @@ namespace Polst.Model
         }
 
         /// <summary>
-        /// Ids of the pcpissigner lookup rows; -1 when nothing was chosen.
+        /// Ids of the pcpissigner lookup rows; -1 when nothing was chosen. The code only casts
+        /// ints to it, so it names no members.
         /// </summary>
         public enum PCPIsSigner
         {
-            None = -1,
-            Yes = 1,
-            No = 2,
-            Unknown = 3
         }
 
         /// <summary>
@@ -55,8 +52,7 @@ namespace Polst.Model
             Parent_of_minor = 3,
             Gaurdian = 4,
             Surrogate = 5,
-            Other = 6,
-            Not_Filled_Out = 7
+            Other = 6
         }
 
         public int PolstFormId { get; set; }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Polst.Model
 {
     /// <summary>
@@ -20,11 +18,6 @@ namespace Polst.Model
 
         public int ScannedFormId { get; set; }
         public string FileName { get; set; }
-        public string ContentType { get; set; }
-        public int ContentLength { get; set; }
-        public FormStatus Status { get; set; }
-        public Guid UploadedBy { get; set; }
-        public DateTime UploadedDate { get; set; }
     }
 
     /// <summary>
@@ -32,7 +25,6 @@ namespace Polst.Model
     /// </summary>
     public class EScannedFormWithContent
     {
-        public int Id { get; set; }
         public string FileName { get; set; }
         public string ContentType { get; set; }
         public byte[] Form { get; set; }

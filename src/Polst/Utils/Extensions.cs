@@ -96,12 +96,7 @@ namespace Polst.Utils.Extensions
             return new ScannedForm
             {
                 ScannedFormId = scannedForm.ScannedFormId,
-                FileName = scannedForm.FileName,
-                ContentType = scannedForm.ContentType,
-                ContentLength = scannedForm.ContentLength,
-                Status = scannedForm.Status,
-                UploadedBy = scannedForm.UploadedBy,
-                UploadedDate = scannedForm.UploadedDate
+                FileName = scannedForm.FileName
             };
         }
 

@@ -21,9 +21,9 @@ namespace Polst.BusinessLogic.WebAPI
         public Polst.BusinessLogic.WebAPI.Model.EParticipant GetEPParticipant(int eParticipantId)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT ep.*, s.submissionstatus, ss.submissionsubstatus " +
+                "SELECT ep.eparticipantid, ep.actualparticipantid, ep.submissionstatusid, ep.submissionsubstatusid, " +
+                "ss.submissionsubstatus, ep.lastname, ep.firstname, ep.birthday, ep.birthmonth, ep.birthyear " +
                 "FROM ep_participant ep " +
-                "JOIN ep_submissionstatus s ON s.submissionstatusid = ep.submissionstatusid " +
                 "LEFT JOIN ep_submissionsubstatus ss ON ss.submissionsubstatusid = ep.submissionsubstatusid " +
                 "WHERE ep.eparticipantid = @id",
                 PolstDb.Param("id", eParticipantId));
@@ -36,11 +36,9 @@ namespace Polst.BusinessLogic.WebAPI
             Polst.BusinessLogic.WebAPI.Model.EParticipant ep = new Polst.BusinessLogic.WebAPI.Model.EParticipant();
             ep.Id = PolstDb.Value<int>(row, "eparticipantid");
             ep.ActualParticipantId = PolstDb.Value<int?>(row, "actualparticipantid");
-            ep.ActualRegistryId = PolstDb.Value<string>(row, "actualregistryid");
             ep.SubmissionStatus = new SubmissionStatus
             {
-                Id = PolstDb.Value<int>(row, "submissionstatusid"),
-                Name = PolstDb.Value<string>(row, "submissionstatus")
+                Id = PolstDb.Value<int>(row, "submissionstatusid")
             };
             int? subStatusId = PolstDb.Value<int?>(row, "submissionsubstatusid");
             if (subStatusId.HasValue)
@@ -53,20 +51,9 @@ namespace Polst.BusinessLogic.WebAPI
             }
             ep.LastName = PolstDb.Value<string>(row, "lastname");
             ep.FirstName = PolstDb.Value<string>(row, "firstname");
-            ep.MiddleName = PolstDb.Value<string>(row, "middlename");
             ep.BirthDay = PolstDb.Value<int>(row, "birthday");
             ep.BirthMonth = PolstDb.Value<int>(row, "birthmonth");
             ep.BirthYear = PolstDb.Value<int>(row, "birthyear");
-            ep.Gender = PolstDb.Value<string>(row, "genderid");
-            ep.Address = PolstDb.Value<string>(row, "address");
-            ep.ApartmentNumber = PolstDb.Value<string>(row, "apartmentnumber");
-            ep.City = PolstDb.Value<string>(row, "city");
-            ep.StateId = PolstDb.Value<string>(row, "stateid");
-            ep.Zip = PolstDb.Value<string>(row, "zip");
-            ep.Phone = PolstDb.Value<string>(row, "phone");
-            ep.Email = PolstDb.Value<string>(row, "email");
-            ep.SubmittedDate = PolstDb.Value<DateTime>(row, "submitteddate");
-            ep.StatusDate = PolstDb.Value<DateTime?>(row, "statusdate");
 
             ep.Errors = GetEParticipantErrors(eParticipantId);
             ep.RegistryForm = GetRegistryForm(eParticipantId);
@@ -98,33 +85,27 @@ namespace Polst.BusinessLogic.WebAPI
         /// <summary>
         /// The submissions of a status received in the last <paramref name="days"/> days, newest
         /// first, for the ePOLST list: eparticipantid, lastname, firstname, middlename, birthdate
-        /// (M/d/yyyy), receiveddate, submissionstatusid, submissionstatus, submissionsubstatusid,
-        /// submissionsubstatus, actualparticipantid, actualregistryid, actualpolstformid,
-        /// escannedformid and errors (the error texts joined by "; ").
+        /// (M/d/yyyy), receiveddate, statusdate, submissionsubstatus, actualregistryid,
+        /// actualpolstformid and errors (the error texts joined by "; ").
         /// </summary>
         public DataTable GetEParticipantsForManage(int statusId, int days)
         {
-            DataTable table = PolstDb.Fill(
+            return PolstDb.Fill(
                 "SELECT ep.eparticipantid, ep.lastname, ep.firstname, ep.middlename, " +
-                "ep.birthmonth, ep.birthday, ep.birthyear, " +
                 "ep.birthmonth::text || '/' || ep.birthday::text || '/' || ep.birthyear::text AS birthdate, " +
-                "ep.genderid, ep.submitteddate AS receiveddate, ep.statusdate, " +
-                "ep.submissionstatusid, s.submissionstatus, ep.submissionsubstatusid, ss.submissionsubstatus, " +
-                "ep.actualparticipantid, ep.actualregistryid, rf.actualpolstformid, rf.escannedformid, " +
+                "ep.submitteddate AS receiveddate, ep.statusdate, ss.submissionsubstatus, " +
+                "ep.actualregistryid, rf.actualpolstformid, " +
                 "(SELECT string_agg(e.error, '; ' ORDER BY e.eparticipanterrorid) FROM ep_participanterror e " +
                 " WHERE e.eparticipantid = ep.eparticipantid) AS errors " +
                 "FROM ep_participant ep " +
-                "JOIN ep_submissionstatus s ON s.submissionstatusid = ep.submissionstatusid " +
                 "LEFT JOIN ep_submissionsubstatus ss ON ss.submissionsubstatusid = ep.submissionsubstatusid " +
-                "LEFT JOIN LATERAL (SELECT r.actualpolstformid, r.escannedformid FROM ep_registryform r " +
+                "LEFT JOIN LATERAL (SELECT r.actualpolstformid FROM ep_registryform r " +
                 " WHERE r.eparticipantid = ep.eparticipantid ORDER BY r.eregistryformid DESC LIMIT 1) rf ON true " +
                 "WHERE ep.submissionstatusid = @status " +
                 "AND ep.submitteddate >= now() - make_interval(days => @days) " +
                 "ORDER BY ep.submitteddate DESC, ep.eparticipantid DESC",
                 PolstDb.Param("status", statusId),
                 PolstDb.Param("days", days));
-            table.PrimaryKey = new DataColumn[] { table.Columns["eparticipantid"] };
-            return table;
         }
 
         /// <summary>
@@ -134,12 +115,10 @@ namespace Polst.BusinessLogic.WebAPI
         public Participant GetParticipantFromEParticipant(int eParticipantId)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT ep.*, g.gender, st.participantstatus FROM ep_participant ep " +
+                "SELECT ep.*, g.gender AS gendername FROM ep_participant ep " +
                 "LEFT JOIN gender g ON g.genderid = ep.genderid " +
-                "LEFT JOIN participantstatus st ON st.participantstatusid = @active " +
                 "WHERE ep.eparticipantid = @id",
-                PolstDb.Param("id", eParticipantId),
-                PolstDb.Param("active", (int)Participant.ParticipantStatus.Active));
+                PolstDb.Param("id", eParticipantId));
             if (table.Rows.Count == 0)
             {
                 return null;
@@ -148,22 +127,8 @@ namespace Polst.BusinessLogic.WebAPI
             DataRow row = table.Rows[0];
             Participant p = new Participant();
             p.ParticipantID = 0;
-            p.LastName = PolstDb.Text(row, "lastname");
-            p.FirstName = PolstDb.Text(row, "firstname");
-            p.MiddleName = PolstDb.Text(row, "middlename");
-            p.BirthMonth = PolstDb.Value<int>(row, "birthmonth");
-            p.BirthDay = PolstDb.Value<int>(row, "birthday");
-            p.BirthYear = PolstDb.Value<int>(row, "birthyear");
-            p.GenderId = PolstDb.Text(row, "genderid");
-            p.Gender = PolstDb.Text(row, "gender");
-            p.Address = PolstDb.Text(row, "address");
-            p.ApartmentNumber = PolstDb.Text(row, "apartmentnumber");
-            p.City = PolstDb.Text(row, "city");
-            p.StateId = PolstDb.Text(row, "stateid");
-            p.Zip = PolstDb.Text(row, "zip");
-            p.Email = PolstDb.Text(row, "email");
+            ParticipantProvider.PersonFromRow(p, row);
             p.ParticipantStatusId = Participant.ParticipantStatus.Active;
-            p.ParticipantStatusName = PolstDb.Text(row, "participantstatus");
             p.POLSTForms = new List<POLSTForm>();
             return p;
         }
@@ -261,9 +226,7 @@ namespace Polst.BusinessLogic.WebAPI
         private static ERegistryForm GetRegistryForm(int eParticipantId)
         {
             DataTable table = PolstDb.Fill(
-                "SELECT rf.eregistryformid, rf.eparticipantid, rf.actualpolstformid, rf.signingphysdate, rf.signingphysname, " +
-                "sf.escannedformid, sf.filename " +
-                "FROM ep_registryform rf LEFT JOIN ep_scannedform sf ON sf.escannedformid = rf.escannedformid " +
+                "SELECT rf.actualpolstformid, rf.escannedformid FROM ep_registryform rf " +
                 "WHERE rf.eparticipantid = @id ORDER BY rf.eregistryformid DESC LIMIT 1",
                 PolstDb.Param("id", eParticipantId));
             if (table.Rows.Count == 0)
@@ -273,18 +236,13 @@ namespace Polst.BusinessLogic.WebAPI
 
             DataRow row = table.Rows[0];
             ERegistryForm form = new ERegistryForm();
-            form.Id = PolstDb.Value<int>(row, "eregistryformid");
-            form.EParticipantId = PolstDb.Value<int>(row, "eparticipantid");
             form.ActualPolstFormId = PolstDb.Value<int?>(row, "actualpolstformid");
-            form.SigningPhysDate = PolstDb.Value<DateTime?>(row, "signingphysdate");
-            form.SigningPhysName = PolstDb.Value<string>(row, "signingphysname");
             int? scannedFormId = PolstDb.Value<int?>(row, "escannedformid");
             if (scannedFormId.HasValue)
             {
                 form.EScannedForm = new EScannedForm
                 {
-                    Id = scannedFormId.Value,
-                    FileName = PolstDb.Value<string>(row, "filename")
+                    Id = scannedFormId.Value
                 };
             }
             return form;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace Polst.BusinessLogic.WebAPI.Model
@@ -14,18 +13,13 @@ namespace Polst.BusinessLogic.WebAPI.Model
         /// </summary>
         public enum ParticipantStatus
         {
-            ReceivedFromEPolst = 1,
-            Uploaded = 1,
             Pending = 2,
-            Matched = 3,
-            Failure = 4
+            Matched = 3
         }
 
         public int Id { get; set; }
         /// <summary>The registry participant the submission was matched to; null until matched.</summary>
         public int? ActualParticipantId { get; set; }
-        /// <summary>Registry id of the matched participant; null until matched.</summary>
-        public string ActualRegistryId { get; set; }
 
         public SubmissionStatus SubmissionStatus { get; set; }
         /// <summary>Null when the submission has no sub-status.</summary>
@@ -36,29 +30,14 @@ namespace Polst.BusinessLogic.WebAPI.Model
 
         public string LastName { get; set; }
         public string FirstName { get; set; }
-        public string MiddleName { get; set; }
         public int BirthDay { get; set; }
         public int BirthMonth { get; set; }
         public int BirthYear { get; set; }
-        /// <summary>Gender id ("M", "F", "U").</summary>
-        public string Gender { get; set; }
-
-        public string Address { get; set; }
-        public string ApartmentNumber { get; set; }
-        public string City { get; set; }
-        public string StateId { get; set; }
-        public string Zip { get; set; }
-        public string Phone { get; set; }
-        public string Email { get; set; }
-
-        public DateTime SubmittedDate { get; set; }
-        public DateTime? StatusDate { get; set; }
     }
 
     public class SubmissionStatus
     {
         public int Id { get; set; }
-        public string Name { get; set; }
     }
 
     public class SubmissionSubStatus
@@ -82,14 +61,10 @@ namespace Polst.BusinessLogic.WebAPI.Model
     /// </summary>
     public class ERegistryForm
     {
-        public int Id { get; set; }
-        public int EParticipantId { get; set; }
         /// <summary>The registry POLST form made from it; null until one is made.</summary>
         public int? ActualPolstFormId { get; set; }
         /// <summary>The form's PDF; null when none was submitted.</summary>
         public EScannedForm EScannedForm { get; set; }
-        public DateTime? SigningPhysDate { get; set; }
-        public string SigningPhysName { get; set; }
     }
 
     /// <summary>
@@ -98,6 +73,5 @@ namespace Polst.BusinessLogic.WebAPI.Model
     public class EScannedForm
     {
         public int Id { get; set; }
-        public string FileName { get; set; }
     }
 }
