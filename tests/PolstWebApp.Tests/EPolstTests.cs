@@ -99,6 +99,7 @@ namespace PolstWebApp.Tests
         public void FailWithNoteKeepsErrors()
         {
             int epid = Submission(Name(), 1, false, "Possible duplicate registrant");
+            TestDb.Scalar("UPDATE ep_participant SET submissionsubstatusid = 3 WHERE eparticipantid = @p0", epid);
             using (var s = WebSession.SignIn("dataentry", "Dataentry#2026"))
             {
                 s.Get("/Apps/EPolst/FailRecord.aspx?epid=" + epid);
@@ -107,7 +108,7 @@ namespace PolstWebApp.Tests
                 s.Post(new Dictionary<string, string> { { "txtNote", "Form is illegible" }, { "btnSubmit", "x" } });
                 Assert.Contains("CloseAndRedirect(null);", s.Html);
             }
-            Assert.Equal(4, TestDb.Scalar("SELECT submissionstatusid FROM ep_participant WHERE eparticipantid = @p0", epid));
+            Assert.Equal("4|3", TestDb.Scalar("SELECT concat_ws('|', submissionstatusid, submissionsubstatusid) FROM ep_participant WHERE eparticipantid = @p0", epid));
             Assert.Equal("Possible duplicate registrant|Form is illegible", TestDb.Scalar(
                 "SELECT string_agg(error, '|' ORDER BY eparticipanterrorid) FROM ep_participanterror WHERE eparticipantid = @p0", epid));
         }

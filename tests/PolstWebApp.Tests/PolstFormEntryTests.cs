@@ -161,16 +161,34 @@ namespace PolstWebApp.Tests
             int pid = NewParticipant("Pending");
             int sf = NewScannedForm(2);
             int rfid = NewForm(pid, 3, sf);
+            TestDb.Scalar("UPDATE polstform SET filledoutbyhcp = NULL WHERE polstformid = @p0", rfid); // no HCP answer, as from an ePOLST match
             using (var s = WebSession.SignIn("dataentry", "Dataentry#2026"))
             {
                 s.Get("/Apps/Forms/PolstForm2011.aspx?edit=true&rfid=" + rfid + "&pid=" + pid);
                 Assert.Contains("Pending", s.Html);
+                Assert.DoesNotContain("Error:", s.Html);
                 s.Post(new Dictionary<string, string> { { P + "rblCPR", "2" }, { P + "btnSubmit", "Save" } });
                 Assert.Contains("PolstFormView2011.aspx?rfid=" + rfid, s.Url.ToString());
             }
             Assert.Equal("1|2|" + sf + "|Some Sender|1", TestDb.Scalar(
                 "SELECT concat_ws('|', rformstatusid, cprid, scannedformid, sendername, " +
                 "(SELECT rformstatuschangedto FROM polstformupdate u WHERE u.polstformid = f.polstformid)) FROM polstform f WHERE polstformid = @p0", rfid));
+        }
+
+        [Fact]
+        public void DateSignedEqualToAValidFormsIsRefused()
+        {
+            int pid = NewParticipant("SameDay");
+            int archived = NewForm(pid, 2, NewScannedForm(2));
+            TestDb.Scalar("UPDATE polstform SET validformwhenarchived = true WHERE polstformid = @p0", archived);
+            int rfid = NewForm(pid, 3, NewScannedForm(2));
+            using (var s = WebSession.SignIn("dataentry", "Dataentry#2026"))
+            {
+                s.Get("/Apps/Forms/PolstForm2011.aspx?edit=true&rfid=" + rfid + "&pid=" + pid);
+                s.Post(new Dictionary<string, string> { { P + "btnSubmit", "Save" } });
+                Assert.Contains("Error: The Date Signed is less than or equal to an existing Form's Date Signed.", s.Html);
+            }
+            Assert.Equal(3, TestDb.Scalar("SELECT rformstatusid FROM polstform WHERE polstformid = @p0", rfid));
         }
 
         [Fact]

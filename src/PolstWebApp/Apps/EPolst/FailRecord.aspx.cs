@@ -44,7 +44,7 @@ namespace PolstWebApp.Apps.EPolst
                     }
 
                     lstErrors.Add(txtNote.Text);
-                    provider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionStatus.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
+                    provider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionSubStatus?.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
                     ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRedirect(null);", true);
                 }
                 else

@@ -364,9 +364,7 @@ namespace PolstWebApp.Apps.Forms
                     else
                     {
                         this.EnableBackPageMissingControls();
-                        // Only read when the back page is present. FilledOutByHCP is nullable and
-                        // is dereferenced directly.
-                        if (objPF.FilledOutByHCP.Value)
+                        if (objPF.FilledOutByHCP == true)
                         {
                             rblHCPFiller.Items.FindByValue("1").Selected = true;
                             ddlHCPTitle.Enabled = true;
@@ -674,14 +672,13 @@ namespace PolstWebApp.Apps.Forms
                     foreach (POLSTForm frm in _objP.POLSTForms)
                     {
                         // Only forms that are not archived, or were archived while still valid,
-                        // take part in the ordering rule. The current form is skipped. The
-                        // comparison is strict, so a date equal to an existing form's Date Signed
-                        // still passes (for example 3/1 against 3/1).
+                        // take part in the ordering rule. The current form is skipped. A date
+                        // equal to an existing form's Date Signed is refused too.
                         if ((frm.FormStatus != POLSTForm.Registry_Form_Status.Archived) || (frm.ValidFormWhenArchived))
                         {
                             if (this.CurrentPFID != frm.PolstFormId)
                             {
-                                if (dtFormDateSigned < frm.SigningPhysDate)
+                                if (dtFormDateSigned <= frm.SigningPhysDate)
                                 {
                                     this.lblMessage.Text = "Error: The Date Signed is less than or equal to an existing Form's Date Signed.";
                                     lblMessage.Visible = true;
