@@ -87,6 +87,20 @@ namespace PolstWebApp.Tests
         }
 
         [Fact]
+        public void CallOpenedByScanningIsSaved()
+        {
+            TestDb.Scalar("UPDATE callform SET searchendedat = now() WHERE callformid = @p0", _cfid);
+            using (var s = WebSession.SignIn("dataentry", "Dataentry#2026"))
+            {
+                s.Get("/Apps/Search/PF_CallForm.aspx?cfid=" + _cfid);
+                Assert.DoesNotContain("Error:", s.Html);
+                SaveCall(s, "-1", "2", "Dr House");
+                Assert.Contains("CloseAndReset();", s.Html);
+                Assert.Equal("first note", TestDb.Scalar("SELECT additionalnotes FROM callform WHERE callformid = @p0 AND polstformid IS NULL", _cfid));
+            }
+        }
+
+        [Fact]
         public void MedicUnitAndHospitalTogetherAreRefused()
         {
             using (var s = FoundDuringCall("dataentry", "Dataentry#2026"))

@@ -49,7 +49,9 @@ namespace PolstWebApp.Tests
                 s.Get("/Apps/EPolst/EParticipants.aspx");
                 Assert.Contains(received, s.Html);
                 Assert.DoesNotContain(failed, s.Html);
-                s.Post(new Dictionary<string, string> { { Cp + "rblStatusOptions", "4" } }, Cp + "rblStatusOptions$2");
+                s.Post(new Dictionary<string, string> { { Cp + "txtDaysToGet", "" }, { Cp + "btnRefresh", "Refresh" } });
+                Assert.Matches("lblMessage\"[^>]*>Error: ", s.Html);
+                s.Post(new Dictionary<string, string> { { Cp + "rblStatusOptions", "4" }, { Cp + "txtDaysToGet", "30" } }, Cp + "rblStatusOptions$2");
                 Assert.Contains(failed, s.Html);
                 Assert.Contains("Unreadable form", s.Html);
                 Assert.DoesNotContain(received, s.Html);
@@ -66,7 +68,9 @@ namespace PolstWebApp.Tests
             {
                 s.Get("/Apps/EPolst/MatchingEParticipants.aspx?epid=" + epid);
                 Assert.Contains("Possible matches found", s.Html);
-                Assert.Contains("ViewDocument.aspx?epitem=", s.Html);
+                // the fail window closed without failing: the page reloads its data
+                s.Post(new Dictionary<string, string>(), "failform", "refresh");
+                Assert.Contains("ViewDocument.aspx?epitem=" + TestDb.Scalar("SELECT escannedformid FROM ep_registryform WHERE eparticipantid = @p0", epid) + "\"", s.Html);
                 string target = Regex.Match(s.Html, "__doPostBack\\(&#39;([^&]*btnlNew2011)&#39;").Groups[1].Value;
                 s.Post(new Dictionary<string, string>(), target);
                 Assert.Contains("Match Submitted", s.Html);

@@ -92,6 +92,19 @@ namespace PolstWebApp.Tests
         }
 
         [Fact]
+        public void RegistrantWithNoStateIsShown()
+        {
+            int pid = NewParticipant("NoState");
+            TestDb.Scalar("UPDATE participant SET stateid = NULL WHERE participantid = @p0", pid);
+            using (var s = WebSession.SignIn("dataentry", "Dataentry#2026"))
+            {
+                s.Get("/Apps/Forms/Registrant.aspx?pid=" + pid);
+                Assert.DoesNotContain("Error:", s.Html);
+                Assert.Contains("value=\"1 Elm St\"", s.Html);
+            }
+        }
+
+        [Fact]
         public void NewFormIsEnteredWithSenderSignerAndScannedForm()
         {
             int pid = NewParticipant("New");
@@ -105,9 +118,10 @@ namespace PolstWebApp.Tests
                 s.Post(Answers(true));
                 Assert.Contains("PolstFormView2011.aspx?rfid=", s.Url.ToString());
             }
-            Assert.Equal("1|3|2|1|Jane Smith|1|t|2027-12-31|2025-03-01|Portland Family Clinic|OR|(503) 555-0101|2|1|dataentry",
+            Assert.Equal("1|3|2|1|Jane Smith|1|t|2027-12-31|2025-03-01|Portland Family Clinic|2100 NE Broadway|Portland|OR|97232|(503) 555-0100|(503) 555-0101|2|1|dataentry",
                 TestDb.Scalar("SELECT concat_ws('|', f.rformstatusid, f.rformversionid, f.cprid, f.medinterventionid, f.signingphysname, f.signingphyscertid, " +
-                "f.signingphysverified, f.signingphyslicenseexpiredate::date, f.signingphysdate::date, f.sendername, f.senderstateid, f.senderfax, " +
+                "f.signingphysverified, f.signingphyslicenseexpiredate::date, f.signingphysdate::date, f.sendername, f.senderaddress1, f.sendercity, f.senderstateid, " +
+                "f.senderzip, f.senderphone, f.senderfax, " +
                 "sf.scannedformstatusid, (SELECT string_agg(roiid::text, ',') FROM polstform_roi r WHERE r.polstformid = f.polstformid), u.username) " +
                 "FROM polstform f JOIN scannedform sf ON sf.scannedformid = f.scannedformid JOIN users u ON u.userid = f.createdby " +
                 "WHERE f.participantid = @p0 AND f.scannedformid = @p1", pid, sf));

@@ -42,10 +42,12 @@ namespace PolstWebApp.Tests
         public void ViewShowsTheFormSections()
         {
             var r = Registrant();
+            TestDb.Scalar("UPDATE polstform SET additionalinformation = '<b>Lives alone</b>' WHERE polstformid = @p0", r.Active);
             using (var s = Admin())
             {
                 s.Get(View(r.Active, r.Pid));
                 Assert.DoesNotContain("Error:", s.Html);
+                Assert.Contains("&lt;b&gt;Lives alone&lt;/b&gt;", s.Html);
                 Assert.Contains("Dr Active " + r.Name, s.Html);
                 Assert.Contains("Salem Clinic", s.Html);
                 Assert.Contains("id='tclCPR'><span class='selectedRed' >Do Not Attempt", s.Html);

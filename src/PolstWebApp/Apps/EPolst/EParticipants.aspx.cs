@@ -158,7 +158,21 @@ namespace PolstWebApp.Apps.EPolst
 
         public void RadGrid1_ItemCommand(object source, GridCommandEventArgs e)
         {
-            BindGrid(Int32.Parse(rblStatusOptions.SelectedItem.Value));
+            try
+            {
+                BindGrid(Int32.Parse(rblStatusOptions.SelectedItem.Value));
+            }
+            catch (System.Threading.ThreadAbortException ex)
+            {
+                //ignore
+            }
+            catch (System.Exception ex)
+            {
+                lblMessage.Visible = true;
+                lblMessage.Text = "Error: " + ex.Message;
+                dynamic objError = new ErrorHandler();
+                objError.SendErrorEmail(ex);
+            }
         }
 
         /// <summary>
@@ -190,7 +204,8 @@ namespace PolstWebApp.Apps.EPolst
                 this.RadGrid1.Columns[9].Visible = false;
             }
             EParticipantProvider eParticipantProvider = new EParticipantProvider();
-            // txtDaysToGet must parse as an int. Otherwise this throws before the grid is bound.
+            // txtDaysToGet must parse as an int. Otherwise this throws before the grid is bound, and the
+            // caller shows the error.
             var eParticipants = eParticipantProvider.GetEParticipantsForManage(statusId, Int32.Parse(txtDaysToGet.Text));
             this.RadGrid1.DataSource = eParticipants;
             this.RadGrid1.DataBind();
@@ -198,8 +213,22 @@ namespace PolstWebApp.Apps.EPolst
 
         protected void btnRefresh_Click(object sender, EventArgs e)
         {
-            RadGrid1.CurrentPageIndex = 0;
-            BindGrid(Int32.Parse(rblStatusOptions.SelectedItem.Value));
+            try
+            {
+                RadGrid1.CurrentPageIndex = 0;
+                BindGrid(Int32.Parse(rblStatusOptions.SelectedItem.Value));
+            }
+            catch (System.Threading.ThreadAbortException ex)
+            {
+                //ignore
+            }
+            catch (System.Exception ex)
+            {
+                lblMessage.Visible = true;
+                lblMessage.Text = "Error: " + ex.Message;
+                dynamic objError = new ErrorHandler();
+                objError.SendErrorEmail(ex);
+            }
         }      
     }
 }

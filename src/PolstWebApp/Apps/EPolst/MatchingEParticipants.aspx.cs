@@ -73,9 +73,9 @@ namespace PolstWebApp.Apps.EPolst
 
                     if(this._currentEParticipant.RegistryForm != null && this._currentEParticipant.RegistryForm.EScannedForm != null)
                     {
-                        // The anchor's markup href is used as a prefix and the scanned form id is
-                        // appended, so the markup value must end where an id can follow.
-                        ancViewPDF.HRef = ancViewPDF.HRef + this._currentEParticipant.RegistryForm.EScannedForm.Id.ToString();
+                        // The link is built from the viewer's address and the scanned form id, not from the
+                        // anchor's href, which view state keeps from an earlier load.
+                        ancViewPDF.HRef = "../ViewDocument.aspx?epitem=" + this._currentEParticipant.RegistryForm.EScannedForm.Id.ToString();
                     }
                     else
                     {

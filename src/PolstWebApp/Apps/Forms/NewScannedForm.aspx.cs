@@ -26,7 +26,7 @@ namespace PolstWebApp.Apps.Forms
             {
                 get
                 {
-                    return (rid)ViewState["rid"];
+                    return (rid)(ViewState["rid"] ?? rid.ScannedForms);
                 }
                 set
                 {

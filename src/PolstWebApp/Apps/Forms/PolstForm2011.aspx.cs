@@ -852,8 +852,14 @@ namespace PolstWebApp.Apps.Forms
                             }
                             po.Sender.Name = this.rcbProposedSender.Text.Trim();
                         }
+                        po.Sender.Address1 = this.txtAddress1.Text;
+                        po.Sender.Address2 = this.txtAddress2.Text;
+                        po.Sender.City = this.txtCity.Text;
                         po.Sender.StateID = this.txtStates.Text;
+                        po.Sender.Zip = this.txtZip.Text;
                         po.Sender.Fax = txtFax.Text.Trim();
+                        po.Sender.Phone = txtPhone.Text.Trim();
+                        po.Sender.Ext = txtExt.Text.Trim();
                     }
 
                     ChangeTrackerProvider objCTP;

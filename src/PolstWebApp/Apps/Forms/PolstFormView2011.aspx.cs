@@ -122,6 +122,7 @@ namespace PolstWebApp.Apps.Forms
                     //back link
                     if (Request.Params["rid"] != null)
                     {
+                        _intRID = int.Parse(Request.Params["rid"]);
                         SearchItem objSI = SessionVars.LastAdvancedSearch;
                         this.lnkBack.NavigateUrl = objSI.NavigateBackURL;
                         this.lnkBack.Text = objSI.BackButtonText;
@@ -274,7 +275,7 @@ namespace PolstWebApp.Apps.Forms
                 else//hide form selector for "user" role
                     trwSelectedForm.Visible = false;
 
-                lblAdditionInformation.Text = objPF.AdditionalInformation;
+                lblAdditionInformation.Text = HttpUtility.HtmlEncode(objPF.AdditionalInformation);
 
                 lblDateSigned.Text = objPF.SigningPhysDate.ToShortDateString().Replace(" ", "");
                 if (objPF.SigningPhysLicenseExpireDate != null)                

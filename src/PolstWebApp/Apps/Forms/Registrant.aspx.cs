@@ -122,7 +122,8 @@ namespace PolstWebApp.Apps.Forms
                 txtSSN.Enabled = true;
                 txtEmail.Enabled = true;
                 ddlState.SelectedIndex = -1;
-                ddlState.Items.FindByValue(_objP.StateId).Selected = true;
+                ListItem stateItem = ddlState.Items.FindByValue(_objP.StateId);
+                if (stateItem != null) { stateItem.Selected = true; }
 
                 if (!string.IsNullOrEmpty(_objP.GenderId) )
                 {

@@ -303,7 +303,7 @@ namespace PolstWebApp.Apps.Search
                 // Set the date times when we are in add mode
                 this.rtpSearchBegan.SelectedDate = _objCF.SearchStartedAt;
                 this.rtpSearchEnded.SelectedDate = _objCF.SearchEndedAt;
-                this.lblRegistryID.Text = objParticipant.RegistryId;
+                this.lblRegistryID.Text = objParticipant?.RegistryId;
             }
             else
             {
@@ -450,8 +450,11 @@ namespace PolstWebApp.Apps.Search
                     
                     _objCF.RegistryID = this.lblRegistryID.Text;
 
-                    //get current polstfrom id
-                    _objCF.PolstFormID = int.Parse(Request.Params["rfid"]);
+                    //get current polstfrom id; a call opened by scanning has none and keeps -1
+                    if (Request.Params["rfid"] != null)
+                    {
+                        _objCF.PolstFormID = int.Parse(Request.Params["rfid"]);
+                    }
 
                     //Hospital fax data
                     if (this.txtFaxNumber.Text != string.Empty)
