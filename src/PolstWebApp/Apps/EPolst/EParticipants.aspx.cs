@@ -59,7 +59,7 @@ namespace PolstWebApp.Apps.EPolst
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
@@ -110,7 +110,7 @@ namespace PolstWebApp.Apps.EPolst
                 {
                     lblMessage.Visible = true;
                     lblMessage.Text = "Error: " + ex.Message;
-                    dynamic objError = new ErrorHandler();
+                    ErrorHandler objError = new ErrorHandler();
                     objError.SendErrorEmail(ex);
 
                 }
@@ -151,7 +151,7 @@ namespace PolstWebApp.Apps.EPolst
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
@@ -170,7 +170,7 @@ namespace PolstWebApp.Apps.EPolst
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
@@ -226,7 +226,7 @@ namespace PolstWebApp.Apps.EPolst
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }      

@@ -41,7 +41,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 			
@@ -63,7 +63,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 		}
@@ -154,7 +154,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 		}
@@ -202,7 +202,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 		}
@@ -233,7 +233,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 		}
@@ -254,7 +254,7 @@ namespace PolstWebApp.Apps.Lists
         {
             try
             {
-                dynamic cp = new CacheProvider();
+                CacheProvider cp = new CacheProvider();
                 switch (e.CommandName)
                 {
                     // Rebinding here, on edit, filter and cancel gives the grid rows to render,
@@ -295,7 +295,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 
@@ -345,7 +345,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
             return returnval;

@@ -53,7 +53,7 @@ namespace PolstWebApp.Apps.Lists
         {
             try
             {
-                dynamic cp = new CacheProvider();
+                CacheProvider cp = new CacheProvider();
                 switch (e.CommandName)
                 {
 
@@ -76,7 +76,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 this.lblMessage.Visible = true;
                 this.lblMessage.Text = "Error: " + ex.Message.ToString();
-                dynamic eh = new ErrorHandler();
+                ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
 

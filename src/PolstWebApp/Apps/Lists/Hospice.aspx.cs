@@ -48,8 +48,7 @@ namespace PolstWebApp.Apps.Lists
         {
             try
             {
-                dynamic cache;
-                cache = new CacheProvider();
+                CacheProvider cache = new CacheProvider();
 
                 switch (e.CommandName)
                 {
@@ -68,8 +67,7 @@ namespace PolstWebApp.Apps.Lists
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic emailErr;
-                emailErr = new ErrorHandler();
+                ErrorHandler emailErr = new ErrorHandler();
                 emailErr.SendErrorEmail(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType, ex);
             }
         }

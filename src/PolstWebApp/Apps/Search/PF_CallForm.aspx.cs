@@ -109,8 +109,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic emailErr;
-                emailErr = new ErrorHandler();
+                ErrorHandler emailErr = new ErrorHandler();
                 emailErr.SendErrorEmail(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType, ex);
             }
 
@@ -487,8 +486,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic emailErr;
-                emailErr = new ErrorHandler();
+                ErrorHandler emailErr = new ErrorHandler();
                 emailErr.SendErrorEmail(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType, ex);
             }
 
@@ -508,8 +506,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic emailErr;
-                emailErr = new ErrorHandler();
+                ErrorHandler emailErr = new ErrorHandler();
                 emailErr.SendErrorEmail(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType, ex);
             }
 

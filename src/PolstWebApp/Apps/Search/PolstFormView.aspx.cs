@@ -202,7 +202,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
@@ -225,7 +225,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
@@ -350,7 +350,7 @@ namespace PolstWebApp.Apps.Search
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Error: " + ex.Message;
-                dynamic objError = new ErrorHandler();
+                ErrorHandler objError = new ErrorHandler();
                 objError.SendErrorEmail(ex);
             }
         }
