@@ -25,7 +25,7 @@ namespace PolstWebApp.Apps.EPolst
                 EParticipantProvider EProvider = new EParticipantProvider();
                 WebAPIModel.EParticipant EParticipant = EProvider.GetEPParticipant(int.Parse(Request.Params["epid"]));
 
-                if (EParticipant.SubmissionStatus.Id == Polst.Model.EParticipant.EPolstStatus.Uploaded.GetHashCode())
+                if (EParticipant.SubmissionStatus.Id == (int)Polst.Model.EParticipant.EPolstStatus.Uploaded)
                 {
                     EParticipantProvider provider = new EParticipantProvider();
                     List<string> lstErrors = new List<string>();

@@ -723,7 +723,7 @@ namespace PolstWebApp.Apps.Forms
                     }
                     // "1" is the Yes value of the signed radio list. Anything else saves as
                     // unsigned.
-                    po.FormIsSigned = rblFormSigned.SelectedValue == "1" ? true : false;
+                    po.FormIsSigned = rblFormSigned.SelectedValue == "1";
                     po.CPRId = int.Parse(rblCPR.SelectedValue);
                     po.FormStatus = POLSTForm.Registry_Form_Status.Active;
                     po.FormStatusName = this.lblFormStatus.Text;
@@ -734,7 +734,7 @@ namespace PolstWebApp.Apps.Forms
                         po.CreatedDate = DateTime.Now;
                         po.ModifiedDate = po.CreatedDate;
                     }
-                    po.FilledOutByHCP = rblHCPFiller.SelectedIndex != -1 && rblHCPFiller.SelectedValue != "0" ? true : false;
+                    po.FilledOutByHCP = rblHCPFiller.SelectedIndex != -1 && rblHCPFiller.SelectedValue != "0";
                     // -1 is the "no choice" value when the PCP list has no selection, for example
                     // when the back page is missing. GetCurrentPCPIsSigner turns -1 into an empty
                     // string.
@@ -875,9 +875,9 @@ namespace PolstWebApp.Apps.Forms
                     PolstFormUpdateRecord updateRec = new PolstFormUpdateRecord()
                     {
                         PFormID = po.PolstFormId,
-                        UpdatedBy = ((AspnetUser)SessionVars.CurrentUser).UserID,
+                        UpdatedBy = SessionVars.CurrentUser.UserID,
                         UpdateDate = System.DateTime.Now,
-                        UpdatedByName = ((AspnetUser)SessionVars.CurrentUser).Username,
+                        UpdatedByName = SessionVars.CurrentUser.Username,
                         UpdateNotes = (changeText.Length > 0 ? changeText : "Form Saved but no Changes detected.")
                     };
 

@@ -467,7 +467,7 @@ namespace PolstWebApp.Apps.Forms
                 foreach (DataRow dr in dt.Rows)
                 {
                     int pcpisSignerId = int.Parse(dr["pcpissignerid"].ToString());
-                    objTable.Append("<td>" + ((Polst.Model.POLSTForm.PCPIsSigner)System.Enum.Parse(typeof(Polst.Model.POLSTForm.PCPIsSigner), pcpisSignerId.ToString()) == objPF.PCPIsSignerId ? strSelected : strEmpty) + "</td>");
+                    objTable.Append("<td>" + ((Polst.Model.POLSTForm.PCPIsSigner)pcpisSignerId == objPF.PCPIsSignerId ? strSelected : strEmpty) + "</td>");
                     objTable.Append("<td>" + dr["pcpissigner"] + "</td>");
 
                 }
@@ -688,8 +688,8 @@ namespace PolstWebApp.Apps.Forms
                     PolstFormUpdateRecord update = new PolstFormUpdateRecord();
                     update.PFormID = pf.PolstFormId;
                     update.RFormStatusChangedTo = POLSTForm.Registry_Form_Status.Active;
-                    update.UpdatedBy = ((AspnetUser)SessionVars.CurrentUser).UserID;
-                    update.UpdatedByName = ((AspnetUser)SessionVars.CurrentUser).Username;
+                    update.UpdatedBy = SessionVars.CurrentUser.UserID;
+                    update.UpdatedByName = SessionVars.CurrentUser.Username;
                     update.UpdateDate = DateTime.Now;
                     update.UpdateNotes = "Activated Polst Form";
 

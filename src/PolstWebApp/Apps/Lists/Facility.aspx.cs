@@ -40,7 +40,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -62,7 +62,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -153,7 +153,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -201,7 +201,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -232,7 +232,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -294,7 +294,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }
@@ -344,7 +344,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }

@@ -75,7 +75,7 @@ namespace PolstWebApp.Apps.Lists
             catch (Exception ex)
             {
                 this.lblMessage.Visible = true;
-                this.lblMessage.Text = "Error: " + ex.Message.ToString();
+                this.lblMessage.Text = "Error: " + ex.Message;
                 ErrorHandler eh = new ErrorHandler();
                 eh.SendErrorEmail(ex);
             }

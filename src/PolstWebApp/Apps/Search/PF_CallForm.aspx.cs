@@ -178,14 +178,14 @@ namespace PolstWebApp.Apps.Search
             }
 
             // Get the ddlRecordedBy value
-            objLI = this.ddlRecordedBy.Items.FindByValue(((AspnetUser)_objCF.CallRecordedBy).UserID.ToString());
+            objLI = this.ddlRecordedBy.Items.FindByValue(_objCF.CallRecordedBy.UserID.ToString());
             if (objLI != null)
             {
                 objLI.Selected = true;
             }
 
             // Get the ddlTakenBy value
-            objLI = this.ddlTakenBy.Items.FindByValue(((AspnetUser)_objCF.CallTakenBy).UserID.ToString());
+            objLI = this.ddlTakenBy.Items.FindByValue(_objCF.CallTakenBy.UserID.ToString());
             if (objLI != null)
             {
                 objLI.Selected = true;
@@ -224,8 +224,8 @@ namespace PolstWebApp.Apps.Search
             }
 
             //Do not allow to update of the record if user does not have privileges
-            User sessCurUser = (User)SessionVars.CurrentUser;
-            if (sessCurUser.Role != "admin" && sessCurUser.UserID != ((AspnetUser)_objCF.CallRecordedBy).UserID && sessCurUser.UserID != ((AspnetUser)_objCF.CallTakenBy).UserID)
+            User sessCurUser = SessionVars.CurrentUser;
+            if (sessCurUser.Role != "admin" && sessCurUser.UserID != _objCF.CallRecordedBy.UserID && sessCurUser.UserID != _objCF.CallTakenBy.UserID)
             {
                 btnlDelete.Enabled = false;
                 btnSubmit.Enabled = false;
@@ -285,15 +285,15 @@ namespace PolstWebApp.Apps.Search
                 this.ddlRequestReason.Items.Insert(0, new ListItem("", "-1"));
 
                 // Set the RecordedBy/TakenBy ddl to the name
-                User sessCurUser = (User)SessionVars.CurrentUser;
+                User sessCurUser = SessionVars.CurrentUser;
                 ListItem objLI;
-                objLI = this.ddlRecordedBy.Items.FindByValue(((AspnetUser)sessCurUser).UserID.ToString());
+                objLI = this.ddlRecordedBy.Items.FindByValue(sessCurUser.UserID.ToString());
                 if (objLI != null)
                 {
                     objLI.Selected = true;
                 }
 
-                objLI = ddlTakenBy.Items.FindByValue(((AspnetUser)sessCurUser).UserID.ToString());
+                objLI = ddlTakenBy.Items.FindByValue(sessCurUser.UserID.ToString());
                 if (objLI != null)
                 {
                     objLI.Selected = true;
@@ -517,7 +517,7 @@ namespace PolstWebApp.Apps.Search
             Button btn = (Button)sender;
 
             //Log scanned form view
-            User sessCurUser = (User)SessionVars.CurrentUser;
+            User sessCurUser = SessionVars.CurrentUser;
             POLSTForm scannedPolstForm = new POLSTForm();
             CallFormProvider sessCall = new CallFormProvider();
             sessCall.LogScannedFormView(int.Parse(btn.CommandName), int.Parse(btn.CommandArgument), int.Parse(btn.Attributes["pformid"]), DateTime.Now, sessCurUser.UserID);

@@ -150,7 +150,7 @@ namespace PolstWebApp.Apps.Search
                                     lblNoForm.Text = "The requested POLST Form no longer exists";
                                     if (_bnlActiveCall)
                                     {
-                                        objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, ((AspnetUser)SessionVars.CurrentUser).UserID);
+                                        objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                     }
                                 }
                                 else
@@ -162,7 +162,7 @@ namespace PolstWebApp.Apps.Search
                                         trwValidForm.Visible = false;
                                         if (_bnlActiveCall)
                                         {
-                                            objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, ((AspnetUser)SessionVars.CurrentUser).UserID);
+                                            objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                         }
                                     }
                                     else
@@ -171,7 +171,7 @@ namespace PolstWebApp.Apps.Search
                                         trwValidForm.Visible = true;
                                         if (_bnlActiveCall)
                                         {
-                                            objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, CurrentPFID, CallFormID, DateTime.Now, ((AspnetUser)SessionVars.CurrentUser).UserID);
+                                            objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, CurrentPFID, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                         }
                                         // Form details are loaded only for valid forms, because
                                         // LoadFormCommonData reads from _objPF.
@@ -186,7 +186,7 @@ namespace PolstWebApp.Apps.Search
                                 trwValidForm.Visible = false;
                                 if (_bnlActiveCall)
                                 {
-                                    objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, ((AspnetUser)SessionVars.CurrentUser).UserID);
+                                    objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                 }
                             }
                         }
