@@ -15,7 +15,7 @@ namespace PolstWebApp.Apps.Controllers
         [HttpGet]
         public HttpResponseMessage Get(int id)
         {
-            HttpResponseMessage response = new HttpResponseMessage();
+            HttpResponseMessage response;
             EParticipantErrorGetModel EParticipantErrorModel = new EParticipantErrorGetModel();
             try
             {

@@ -27,7 +27,6 @@ namespace PolstWebApp.Apps.EPolst
 
                 if (EParticipant.SubmissionStatus.Id == (int)Polst.Model.EParticipant.EPolstStatus.Uploaded)
                 {
-                    EParticipantProvider provider = new EParticipantProvider();
                     List<string> lstErrors = new List<string>();
                     //SubmissionStatus.Id = 4 is failed
                     if (EParticipant.Errors != null && EParticipant.Errors.Any())
@@ -44,7 +43,7 @@ namespace PolstWebApp.Apps.EPolst
                     }
 
                     lstErrors.Add(txtNote.Text);
-                    provider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionSubStatus?.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
+                    EProvider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionSubStatus?.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
                     ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRedirect(null);", true);
                 }
                 else

@@ -233,7 +233,6 @@ namespace PolstWebApp.Apps.EPolst
                     // hold values for the pending form and the status update.
                     participantProvider.UpsertParticipant(p, null);
 
-                    EParticipantProvider eProvider = new EParticipantProvider();
                     int? newEPolstFormId = null;
                     if (eParticipant.RegistryForm != null)
                     {
@@ -250,7 +249,7 @@ namespace PolstWebApp.Apps.EPolst
                         // With no form to attach, the ePOLST is marked Matched directly, keeping
                         // its sub-status and errors and pointing to the new participant; the form
                         // id stays null.
-                        eProvider.UpdateEParticipantStatus(this._EParticipantId, (int)Polst.BusinessLogic.WebAPI.Model.EParticipant.ParticipantStatus.Matched, eParticipant.SubmissionSubStatus?.Id, p.ParticipantID, newEPolstFormId, eParticipant.Errors?.Select(r => r.error).ToList(), p.ParticipantID, p.RegistryId);
+                        eParticipantProvider.UpdateEParticipantStatus(this._EParticipantId, (int)Polst.BusinessLogic.WebAPI.Model.EParticipant.ParticipantStatus.Matched, eParticipant.SubmissionSubStatus?.Id, p.ParticipantID, newEPolstFormId, eParticipant.Errors?.Select(r => r.error).ToList(), p.ParticipantID, p.RegistryId);
                         Response.Redirect("~/apps/forms/Registrant.aspx?pid=" + p.ParticipantID + "&epid=" + this._EParticipantId.ToString(), true);
                     }                                        
                 }                

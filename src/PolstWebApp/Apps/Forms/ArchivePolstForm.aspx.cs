@@ -49,8 +49,7 @@ namespace PolstWebApp.Apps.Forms
  
             int intRFID = int.Parse(Request.Params["rfid"]);
 
-            POLSTForm _Form = new POLSTForm();
-            _Form = _objP.POLSTForms.Single<POLSTForm>(r => r.PolstFormId == intRFID);
+            POLSTForm _Form = _objP.POLSTForms.Single(r => r.PolstFormId == intRFID);
             
             if (_Form.PolstFormId == intRFID)
             {
@@ -69,7 +68,6 @@ namespace PolstWebApp.Apps.Forms
                 dv.RowFilter = "rfArchivedReasonID = " + rblArchiveReason.SelectedValue;
                 
                 var _pprovider = new ParticipantProvider();
-                var _pfprovider = new PolstFormProvider();
 
                 _Form.ArchivedReasonId = int.Parse(rblArchiveReason.SelectedValue);
                 _Form.ArchivedReason = rblArchiveReason.SelectedItem.Text;
@@ -79,7 +77,7 @@ namespace PolstWebApp.Apps.Forms
                 _Form.ArchivedByName = _CurrentUser.Username;
                 _Form.ArchivedDate = DateTime.Now;
 
-                _pfprovider.ArchiveForm(_Form, rfUpdate);
+                _provider.ArchiveForm(_Form, rfUpdate);
 
                 var _P = _pprovider.GetParticipant(_objP.ParticipantID);
                 ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRebind();", true);

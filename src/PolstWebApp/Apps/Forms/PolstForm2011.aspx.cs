@@ -294,12 +294,10 @@ namespace PolstWebApp.Apps.Forms
                     txtSigningPhysLicenses.Text = objPF.SigningPhysLicenses;
 
                     // update check boxes
-                    int iroi;
                     // Saved ROI ids 1 to 6 map to the checkboxes below. Any other id checks "Not
                     // filled out".
-                    foreach (int ioi in objPF.ROIIds)
+                    foreach (int iroi in objPF.ROIIds)
                     {
-                        iroi = ioi;
                         switch (iroi)
                         {
                             case 1:
@@ -382,8 +380,6 @@ namespace PolstWebApp.Apps.Forms
                             ddlHCPTitle.Enabled = false;
                         }
 
-                        objPF.PCPIsSignerId.ToString();
-                        ((int)objPF.PCPIsSignerId).ToString();
                         li = rblPCPIsSigner.Items.FindByValue(((int)objPF.PCPIsSignerId).ToString());
                         if (li != null)
                         {
@@ -507,8 +503,6 @@ namespace PolstWebApp.Apps.Forms
                 ddlScannedForm.DataValueField = "ScannedFormID";
 
                 // --------------------------------------------------------------
-
-                objPFP.GetCertList();
 
                 DataView certs = objPFP.GetCertList().DefaultView;
                 if (objPF.SigningPhysCertId != null)
@@ -645,10 +639,10 @@ namespace PolstWebApp.Apps.Forms
 
                     // prevent mulitple forms with same scanned form
 
-                    PolstFormProvider objSFP = new PolstFormProvider();
+                    PolstFormProvider objPFP = new PolstFormProvider();
                     // A scanned document may belong to only one form record. The current form's id
                     // is passed so that it does not conflict with itself.
-                    if (objSFP.ScannedFormIsAvailable(int.Parse(ddlScannedForm.SelectedValue), po.PolstFormId) == false)
+                    if (objPFP.ScannedFormIsAvailable(int.Parse(ddlScannedForm.SelectedValue), po.PolstFormId) == false)
                     {
                         lblMessage.Text = "ERROR: The Scanned Form is already assigned to another Record";
                         lblMessage.Visible = true;
@@ -657,11 +651,10 @@ namespace PolstWebApp.Apps.Forms
                     }
 
                     // check for optimistic update
-                    PolstFormProvider objFormHasChanged = new PolstFormProvider();
                     // Optimistic concurrency check. It runs before po is modified, so it compares
                     // the stored record as this page loaded it. If another user saved in between,
                     // nothing is written and the user must cancel and re-edit.
-                    if (objFormHasChanged.FormHasChanged(po))
+                    if (objPFP.FormHasChanged(po))
                     {
                         this.lblMessage.Text = "Error: The form could not be updated because the form has been modified by another user. You must select 'Cancel' and try to edit the form again.";
                         lblMessage.Visible = true;
@@ -890,7 +883,7 @@ namespace PolstWebApp.Apps.Forms
                     if (Mode == FormMode.Edit)
                     {
                         //Edit mode
-                        objFormHasChanged.UpdatePolstForm(ref po, updateRec);
+                        objPFP.UpdatePolstForm(ref po, updateRec);
                     }
                     else
                     {
@@ -900,7 +893,7 @@ namespace PolstWebApp.Apps.Forms
                         if (_objP.ParticipantID > 0)
                         {
                             //save and return data model
-                            objFormHasChanged.AddPolstForm(ref po, false);
+                            objPFP.AddPolstForm(ref po, false);
 
                             //update the prop
                             _objP.POLSTForms.Add(po);

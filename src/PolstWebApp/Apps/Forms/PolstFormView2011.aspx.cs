@@ -329,7 +329,6 @@ namespace PolstWebApp.Apps.Forms
 
                 string strSelected = "<img src='../../images/rbSelected.gif' border=0 />", strEmpty = "<img src='../../images/rbEmpty.gif' border=0 />";
                 StringBuilder objTable = new StringBuilder();
-                PolstFormProvider oProvider = new PolstFormProvider();
 
                 //MedIntervention
                 string strClass = string.Empty;
@@ -345,7 +344,7 @@ namespace PolstWebApp.Apps.Forms
 
                     objTable.Append("<tr><td>" + (mediid == objPF.MedinterventionId ? strSelected : strEmpty) + "</td>");
 
-                    strClass = (mediid == objPF.MedinterventionId ? oProvider.GetDefaultClass(mediid) : string.Empty);
+                    strClass = (mediid == objPF.MedinterventionId ? provider.GetDefaultClass(mediid) : string.Empty);
                     strId = (mediid == objPF.MedinterventionId ? "tclMedIntervention" : string.Empty);
 
                     objTable.Append("<td style='padding-right: 5px' id='" + strId + "'><span class='" + strClass + "' >" + dr["medintervention"] + "</span></td></tr>");
@@ -367,7 +366,7 @@ namespace PolstWebApp.Apps.Forms
                     int cprid = int.Parse(dr["cprid"].ToString());
                     objTable.Append("<td>" + (cprid == objPF.CPRId ? strSelected : strEmpty) + "</td>");
 
-                    strClass = (cprid == objPF.CPRId ? oProvider.GetCPRSelectedClass(cprid) : string.Empty);
+                    strClass = (cprid == objPF.CPRId ? provider.GetCPRSelectedClass(cprid) : string.Empty);
                     strId = (cprid == objPF.CPRId ? "tclCPR" : string.Empty);
 
                     objTable.Append("<td style='padding-right: 5px' id='" + strId + "'><span class='" + strClass + "' >" + dr["cpr"] + "</span></td>");
@@ -401,7 +400,7 @@ namespace PolstWebApp.Apps.Forms
 
                     objTable.Append("<tr><td>" + (aanId == objPF.AANId ? strSelected : strEmpty) + "</td>");
 
-                    strClass = (aanId == objPF.AANId ? oProvider.GetDefaultClass(aanId) : string.Empty);
+                    strClass = (aanId == objPF.AANId ? provider.GetDefaultClass(aanId) : string.Empty);
                     strId = (aanId == objPF.AANId ? "tclAANutrition" : string.Empty);
 
                     objTable.Append("<td style='padding-right: 5px' id='" + strId + "'><span class='" + strClass + "' >" + dr["aanutrition"] + "</span></td></tr>");

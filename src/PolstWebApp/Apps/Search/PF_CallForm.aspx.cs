@@ -496,8 +496,7 @@ namespace PolstWebApp.Apps.Search
         {
             try
             {
-                CallFormProvider sessCall = new CallFormProvider();
-                sessCall.DeleteCallForm(_objCF.CallFormID);
+                callFormProvider.DeleteCallForm(_objCF.CallFormID);
                 ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "mykey", "CloseAndRebind(null);", true);
             }
             catch (System.Threading.ThreadAbortException) {}
@@ -518,9 +517,7 @@ namespace PolstWebApp.Apps.Search
 
             //Log scanned form view
             User sessCurUser = SessionVars.CurrentUser;
-            POLSTForm scannedPolstForm = new POLSTForm();
-            CallFormProvider sessCall = new CallFormProvider();
-            sessCall.LogScannedFormView(int.Parse(btn.CommandName), int.Parse(btn.CommandArgument), int.Parse(btn.Attributes["pformid"]), DateTime.Now, sessCurUser.UserID);
+            callFormProvider.LogScannedFormView(int.Parse(btn.CommandName), int.Parse(btn.CommandArgument), int.Parse(btn.Attributes["pformid"]), DateTime.Now, sessCurUser.UserID);
 
             //Open Scanned form
             ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "mykey2", "openPolstForm(" + btn.CommandName + ");", true);

@@ -69,10 +69,6 @@ namespace PolstWebApp.Apps.Search
         {
             try
             {
-                // This touches objParticipant first, so the participant is loaded before any
-                // branch uses it.
-                object loadLocker = this.objParticipant;
-                            
                 if (!IsPostBack)
                 {
                     // If the page is called w/o a Call Form ID, automatically,
