@@ -28,8 +28,8 @@ namespace PolstWebApp.Apps.Controllers
             catch (Exception)
             {
                 EParticipantErrorModel.Success = false;
-                EParticipantErrorModel.Message = "An unknown error occurred processing your request";
-                response = Request.CreateResponse(HttpStatusCode.BadRequest, "An unknown error occurred processing your request");
+                EParticipantErrorModel.Message = Global._GenericExceptionMsg;
+                response = Request.CreateResponse(HttpStatusCode.BadRequest, Global._GenericExceptionMsg);
 
             }
 

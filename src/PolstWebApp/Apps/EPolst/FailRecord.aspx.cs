@@ -28,7 +28,6 @@ namespace PolstWebApp.Apps.EPolst
                 if (EParticipant.SubmissionStatus.Id == (int)Polst.Model.EParticipant.EPolstStatus.Uploaded)
                 {
                     List<string> lstErrors = new List<string>();
-                    //SubmissionStatus.Id = 4 is failed
                     if (EParticipant.Errors != null && EParticipant.Errors.Any())
                     {
                         lstErrors.AddRange(EParticipant.Errors.Select(r => r.error));
@@ -43,7 +42,7 @@ namespace PolstWebApp.Apps.EPolst
                     }
 
                     lstErrors.Add(txtNote.Text);
-                    EProvider.UpdateEParticipantStatus(EParticipant.Id, 4, EParticipant.SubmissionSubStatus?.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
+                    EProvider.UpdateEParticipantStatus(EParticipant.Id, (int)Polst.DataService.tbl_EP_SubmissionStatus.SubmissionStatusType.Failure, EParticipant.SubmissionSubStatus?.Id, EParticipant.ActualParticipantId, actualPolstFormId, lstErrors);
                     ClientScript.RegisterStartupScript(this.Page.GetType(), "mykey", "CloseAndRedirect(null);", true);
                 }
                 else

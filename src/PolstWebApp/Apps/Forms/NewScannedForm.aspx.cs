@@ -46,7 +46,7 @@ namespace PolstWebApp.Apps.Forms
             {
             if (Request.Params["rid"] != null)
                 {
-                    if (int.Parse(Request.Params["rid"]) == 1)
+                    if (int.Parse(Request.Params["rid"]) == (int)rid.POLSTForm)
                     {
                         RadUpload1.MaxFileInputsCount = 1;
                         ReturnID = rid.POLSTForm;

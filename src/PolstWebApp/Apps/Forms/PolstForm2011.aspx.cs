@@ -300,22 +300,22 @@ namespace PolstWebApp.Apps.Forms
                     {
                         switch (iroi)
                         {
-                            case 1:
+                            case (int)POLSTForm.ReceiptOfInformation.Patient:
                                 cbROSPatient.Checked = true;
                                 break;
-                            case 2:
+                            case (int)POLSTForm.ReceiptOfInformation.Health_Care_Representative:
                                 cbROHCR.Checked = true;
                                 break;
-                            case 3:
+                            case (int)POLSTForm.ReceiptOfInformation.Parent_of_minor:
                                 cbROSParentOfMinor.Checked = true;
                                 break;
-                            case 4:
+                            case (int)POLSTForm.ReceiptOfInformation.Gaurdian:
                                 cbROSCAG.Checked = true;
                                 break;
-                            case 5:
+                            case (int)POLSTForm.ReceiptOfInformation.Surrogate:
                                 cbROSSurrogate.Checked = true;
                                 break;
-                            case 6:
+                            case (int)POLSTForm.ReceiptOfInformation.Other:
                                 cbROSOther.Checked = true;
                                 txtROSOther.Text = objPF.ROOtherNote;
                                 break;

@@ -110,7 +110,7 @@ namespace PolstWebApp.Apps.Forms
                 {
                     // A parse failure on an empty or non-numeric value lands in the general catch
                     // and shows as an error message.
-                    if (int.Parse(rblStatusOptions.SelectedValue) == 2)
+                    if (int.Parse(rblStatusOptions.SelectedValue) == (int)Polst.Model.ScannedForm.FormStatus.Assigned)
                     {
                         RadGrid1.Columns[0].Visible = false;
                     }
