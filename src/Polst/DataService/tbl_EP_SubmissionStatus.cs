@@ -21,7 +21,7 @@ namespace Polst.DataService
         /// The statuses the ePOLST list page can show: Pending ("Success"), ReceivedFromEPolst
         /// ("Possible Matches") and Failure.
         /// </summary>
-        public static IEnumerable<int> SubmisstionStatus
+        public static IEnumerable<int> SubmissionStatus
         {
             get
             {

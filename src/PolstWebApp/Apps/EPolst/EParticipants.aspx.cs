@@ -91,7 +91,7 @@ namespace PolstWebApp.Apps.EPolst
                     rblStatusOptions.Items.Add(new ListItem { Value = iAdded.ToString(), Text = "Failure" });
                     
                     int defaultStatus = (int)tbl_EP_SubmissionStatus.SubmissionStatusType.ReceivedFromEPolst;
-                    IEnumerable<int> vals =  tbl_EP_SubmissionStatus.SubmisstionStatus;
+                    IEnumerable<int> vals =  tbl_EP_SubmissionStatus.SubmissionStatus;
                     if (Request.Params["status"] != null)
                     {
                         // A status value that is not in the known list gives 0. FindByValue then

@@ -74,9 +74,9 @@ namespace PolstWebApp.Apps.Forms
 
                         StringBuilder objSB = new StringBuilder();
 
-                        foreach (UploadedFile _FIle in RadUpload1.UploadedFiles)
+                        foreach (UploadedFile _File in RadUpload1.UploadedFiles)
                         {
-                            string _FileName = GetShortFileName(_FIle.FileName);
+                            string _FileName = GetShortFileName(_File.FileName);
 
                             dv.RowStateFilter = DataViewRowState.OriginalRows;
                             dv.RowFilter = "FileName = '" + _FileName.Trim().Replace("'", "''") + "'";

@@ -200,8 +200,8 @@ namespace PolstWebApp.Apps.Forms
 
                 DateTime dt = DateTime.Parse(string.Format("{0}/{1}/{2}", _objP.BirthMonth, _objP.BirthDay, _objP.BirthYear));
 
-                ParticipantProvider ppp = new ParticipantProvider();
-                lblAge.Text = ppp.ExactAge(dt).ToString();
+                ParticipantProvider participantProvider = new ParticipantProvider();
+                lblAge.Text = participantProvider.ExactAge(dt).ToString();
             }
             catch (System.Threading.ThreadAbortException)
             {
@@ -389,7 +389,7 @@ namespace PolstWebApp.Apps.Forms
 
         private void UpdateParticipant()
         {
-            ParticipantProvider exProv = new ParticipantProvider();
+            ParticipantProvider participantProvider = new ParticipantProvider();
 
             _objP.FirstName = txtFirstName.Text.Trim();
             _objP.LastName = txtLastName.Text.Trim();
@@ -412,7 +412,7 @@ namespace PolstWebApp.Apps.Forms
 
 
             _objP.ParticipantStatusId = Participant.ParticipantStatus.Active;
-            _objP.ParticipantStatusName = exProv.GetParticipantStatusName((int)_objP.ParticipantStatusId);
+            _objP.ParticipantStatusName = participantProvider.GetParticipantStatusName((int)_objP.ParticipantStatusId);
 
             var facilityID = int.Parse(ddlFacility.SelectedValue);
 
@@ -515,7 +515,7 @@ namespace PolstWebApp.Apps.Forms
             {
                 _objP.MailingAddress = null;
             }
-            exProv.UpdateParticipant(_objP, null);
+            participantProvider.UpdateParticipant(_objP, null);
         }
 
         private void LoadZipPercentages()
@@ -524,8 +524,8 @@ namespace PolstWebApp.Apps.Forms
             {
                 if (txtZip.Text.Length == 5)
                 {
-                    ParticipantProvider pvter = new ParticipantProvider();
-                    DataView dvw = pvter.GetZipCodeCountyList().DefaultView;
+                    ParticipantProvider participantProvider = new ParticipantProvider();
+                    DataView dvw = participantProvider.GetZipCodeCountyList().DefaultView;
                     dvw.RowFilter = "zip = '" + txtZip.Text.Replace("'", "''") + "'";
                     int zipcount = 0;
                     foreach (ListItem item in ddlCounty.Items)

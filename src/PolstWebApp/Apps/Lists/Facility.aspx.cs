@@ -72,7 +72,7 @@ namespace PolstWebApp.Apps.Lists
 		/// Clears sorting and grouping and returns to the first page so a new row shows under the
 		/// default order.
 		/// </summary>
-		private void BindAndNResetGrid()
+		private void BindAndResetGrid()
 		{
 			RadGrid1.MasterTableView.SortExpressions.Clear();
 			RadGrid1.MasterTableView.GroupByExpressions.Clear();
@@ -88,13 +88,13 @@ namespace PolstWebApp.Apps.Lists
 			}
 			else if ( e.Argument == "RebindAndNavigate" )
 			{
-				BindAndNResetGrid();
+				BindAndResetGrid();
 			}
 		}
 		
 		protected void RadGrid1_ItemInserted(object source, GridInsertedEventArgs e)
 		{
-			BindAndNResetGrid();
+			BindAndResetGrid();
 		}
 		
 		protected void RadGrid1_UpdateCommand(object source, GridCommandEventArgs e) 
@@ -191,7 +191,7 @@ namespace PolstWebApp.Apps.Lists
 				fp.UpsertFacility(facility);
 				//need to signal that an insert has been completed
 				RadGrid1.MasterTableView.IsItemInserted = false;
-				BindAndNResetGrid();
+				BindAndResetGrid();
 
             }
             catch (System.Threading.ThreadAbortException ex)

@@ -58,7 +58,7 @@ namespace PolstWebApp.Apps.Search
 
         private Participant _objP;
         private POLSTForm _objPF;
-        private bool _bnlActiveCall;
+        private bool _blnActiveCall;
         
         /// <summary>
         /// Views are logged only on the first load and only during an active call. With an active
@@ -77,11 +77,11 @@ namespace PolstWebApp.Apps.Search
                     {
                         lnkClose.Text = "Close";
                         trwButtons.Visible = false;
-                        _bnlActiveCall = false;
+                        _blnActiveCall = false;
                     }
                     else
                     {
-                        _bnlActiveCall = true;
+                        _blnActiveCall = true;
                     }
                     
                     // Without pid nothing is loaded or logged, and CurrentPFID stays unset.
@@ -144,7 +144,7 @@ namespace PolstWebApp.Apps.Search
                                 {
                                     lblNoForm.Visible = true;
                                     lblNoForm.Text = "The requested POLST Form no longer exists";
-                                    if (_bnlActiveCall)
+                                    if (_blnActiveCall)
                                     {
                                         objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                     }
@@ -156,7 +156,7 @@ namespace PolstWebApp.Apps.Search
                                     {
                                         trwNoValidForm.Visible = true;
                                         trwValidForm.Visible = false;
-                                        if (_bnlActiveCall)
+                                        if (_blnActiveCall)
                                         {
                                             objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                         }
@@ -165,7 +165,7 @@ namespace PolstWebApp.Apps.Search
                                     {
                                         trwNoValidForm.Visible = false;
                                         trwValidForm.Visible = true;
-                                        if (_bnlActiveCall)
+                                        if (_blnActiveCall)
                                         {
                                             objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, CurrentPFID, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                         }
@@ -180,7 +180,7 @@ namespace PolstWebApp.Apps.Search
                                 lblNoForm.Visible = false;
                                 trwNoValidForm.Visible = true;
                                 trwValidForm.Visible = false;
-                                if (_bnlActiveCall)
+                                if (_blnActiveCall)
                                 {
                                     objCallFormProvider.LogPolstFormView(objParticipant.ParticipantID, -1, CallFormID, DateTime.Now, SessionVars.CurrentUser.UserID);
                                 }
