@@ -17,7 +17,7 @@ namespace PolstWebApp.Apps
             int id = -1;
             if (Request.Params["item"] != null)
             {
-                bool isInt = int.TryParse(Request.Params["item"].ToString(), out id);
+                bool isInt = int.TryParse(Request.Params["item"], out id);
                 if (isInt)
                 {
                     //Create an intance of the Scanned Form Provider
@@ -33,7 +33,7 @@ namespace PolstWebApp.Apps
             }
             else if (Request.Params["epitem"] != null)
             {
-                bool isInt = int.TryParse(Request.Params["epitem"].ToString(), out id);
+                bool isInt = int.TryParse(Request.Params["epitem"], out id);
                 if (isInt)
                 {
                     //Create an intance of the Scanned Form Provider
