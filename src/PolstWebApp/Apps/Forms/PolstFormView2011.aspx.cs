@@ -17,7 +17,7 @@ namespace PolstWebApp.Apps.Forms
     public class PolstFormView2011 : WebPages.BasePage
     {
 
-        protected new Participant _objP;
+        protected Participant _objP;
 
         protected Telerik.Web.UI.RadWindowManager RadWindowManager1;
         protected Telerik.Web.UI.RadWindow rwArchive;
